@@ -1,0 +1,39 @@
+ using System;
+using System.Configuration;
+
+namespace SELDELOR.Genie.Sync
+{
+    /// <summary>
+    /// console application for media sync
+    /// </summary>
+    static class Program
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        static void Main()
+        {
+            //read configuration variable for interval
+
+            int vIntervalAssets = int.Parse(ConfigurationManager.AppSettings["IntervalAssets"]);
+
+            //call the media sync engine
+            var vEngine = new MediaSync.Engine { UseJsonData = false, IntervalAssets = vIntervalAssets };
+
+            vEngine.Initialize();
+
+            // If initialization fails, exit without syncing so the stored last sync date is left
+            // unchanged.
+            if (!vEngine.IsInitialized) return;
+
+            vEngine.SyncAssets();
+
+            vEngine.SyncMedia();
+
+            // Reached only after both syncs return without throwing; DateTime.Now records local
+            // time, not UTC.
+            vEngine.UpdateSyncDate(DateTime.Now);
+
+        }
+    }
+}
