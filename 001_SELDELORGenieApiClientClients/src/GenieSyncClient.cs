@@ -1,6 +1,5 @@
 namespace SELDELOR.Genie.ApiClient.Clients
 {
-    using SELDELOR.Genie.ApiClient.Interfaces;
     using SELDELOR.Genie.ApiClient.Models;
     using RestSharp;
     using System.Text.Json;

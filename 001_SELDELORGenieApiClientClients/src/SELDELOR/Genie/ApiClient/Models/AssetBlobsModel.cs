@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace SELDELOR.Genie.ApiClient.Models
+{
+    public class AssetBlobsModel : ErrorBase
+    {
+        public IEnumerable<AssetBlob> Assets { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace SELDELOR.Genie.ApiClient.Models
+{
+    public class ResidentUsersModel : ErrorBase
+    {
+    }
+}
