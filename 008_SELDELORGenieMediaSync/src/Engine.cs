@@ -133,7 +133,7 @@ namespace SELDELOR.Genie.MediaSync
                 _isError = false;
 
                 // The token is fetched on every call, even after initialization. Kiosk lookup and
-                // configuration happen only the first time.
+                // configuration happen until a lookup has succeeded.
                 _accessToken = _tokenService.GetAccessToken();
                 if (string.IsNullOrEmpty(_accessToken))
                 {
@@ -165,6 +165,7 @@ namespace SELDELOR.Genie.MediaSync
                 _dateLastSync = sync.SyncDate.DateTime;
 
                 Logger.Info($"Last media sync date for kiosk id {_kioskId} : {_dateLastSync}");
+                IsInitialized = true;
             }
             catch (System.Security.SecurityException ex)
             {
@@ -180,11 +181,6 @@ namespace SELDELOR.Genie.MediaSync
             {
                 IsSyncing = false;
             }
-
-            // This is reached whether or not the lookup succeeded, because exceptions are caught
-            // above. Later calls then only refresh the token and keep whatever kiosk id and sync
-            // date were set.
-            IsInitialized = true;
         }
 
         public void SyncMedia()
@@ -892,7 +888,7 @@ namespace SELDELOR.Genie.MediaSync
                 }.Union(
                     userPictures
                         .Where(up => Directory.Exists(Path.Combine(mediaRoot, containerName, "user", GetUserPicturePath(up.UserId))))
-                        .Select(up => Path.Combine(mediaRoot, containerName, "user", up.UserId!))
+                        .Select(up => Path.Combine(mediaRoot, containerName, "user", GetUserPicturePath(up.UserId)))
                 );
 
             var foldersToKeep = folders.Union(userPictures
@@ -1128,6 +1124,7 @@ namespace SELDELOR.Genie.MediaSync
                                 PathLarge = blobPathLarge,
                                 FullName = blobFullName,
                                 FullNameLarge = blobFullNameLarge,
+                                UseThumbnail = b.UseThumbnail,
                                 UseLargeThumbnail = b.UseLargeThumbnail
                             };
                         }).ToArray();
@@ -1497,7 +1494,7 @@ namespace SELDELOR.Genie.MediaSync
                 p.StartInfo.UseShellExecute = false;
                 p.StartInfo.CreateNoWindow = true;
                 p.StartInfo.RedirectStandardOutput = true; 
-                p.StartInfo.FileName = AppDomain.CurrentDomain.BaseDirectory + FFMPEGFolder + @"\ffmpeg.exe";
+                p.StartInfo.FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, FFMPEGFolder, "ffmpeg.exe");
                 p.StartInfo.Arguments = arguments;
                 
                 p.Start();
@@ -1629,9 +1626,9 @@ namespace SELDELOR.Genie.MediaSync
 
         private static string GetUserPicturePath(string containerPath)
         {
-            // Turns a blob-style path into a Windows relative path and drops the "auth0|" marker.
-            // For example, "user/auth0|42/small" becomes "user\42\small".
-            return containerPath.Replace("/", @"\").Replace("auth0|", string.Empty);
+            // Turns a blob-style path into a local relative path and drops the "auth0|" marker.
+            // For example, "user/auth0|42/small" becomes "user\42\small" on Windows.
+            return containerPath.Replace('/', Path.DirectorySeparatorChar).Replace("auth0|", string.Empty);
         }
 
         private KioskStatus GetKioskStatus()

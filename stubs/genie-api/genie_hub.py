@@ -183,13 +183,12 @@ def upload_blobs(data, connection_string):
     resource_root = urllib.parse.urlparse(endpoint).path
 
     def call(method, path, query, content=b'', headers=None):
-        headers = dict(headers or {}, **{'x-ms-date': datetime.datetime.utcnow().strftime('%a, %d %b %Y %H:%M:%S GMT'),
+        headers = dict(headers or {}, **{'Content-Type': 'application/octet-stream', 'x-ms-date': datetime.datetime.utcnow().strftime('%a, %d %b %Y %H:%M:%S GMT'),
                                          'x-ms-version': '2021-08-06'})
         xms = ''.join(f'{k}:{v}\n' for k, v in sorted(headers.items()) if k.startswith('x-ms-'))
-        canon = f'/{account}{resource_root}/{path}' + ''.join(f'\n{k}:{v}' for k, v in sorted(query.items()))
+        canon = f'/{account}{resource_root}/{urllib.parse.quote(path)}' + ''.join(f'\n{k}:{v}' for k, v in sorted(query.items()))
         length = str(len(content)) if content else ''
-        ctype = headers.get('Content-Type', '')
-        to_sign = f'{method}\n\n\n{length}\n\n{ctype}\n\n\n\n\n\n\n{xms}{canon}'
+        to_sign = f'{method}\n\n\n{length}\n\n{headers["Content-Type"]}\n\n\n\n\n\n\n{xms}{canon}'
         sig = base64.b64encode(hmac.new(key, to_sign.encode(), hashlib.sha256).digest()).decode()
         headers['Authorization'] = f'SharedKey {account}:{sig}'
         url = f'{endpoint}/{urllib.parse.quote(path)}' + ('?' + urllib.parse.urlencode(query) if query else '')
@@ -204,7 +203,7 @@ def upload_blobs(data, connection_string):
     for blob, local in data['blobs'].items():
         with open(os.path.join(HERE, 'files', local), 'rb') as f:
             content = f.read()
-        call('PUT', blob, {}, content, {'x-ms-blob-type': 'BlockBlob', 'Content-Type': 'application/octet-stream'})
+        call('PUT', blob, {}, content, {'x-ms-blob-type': 'BlockBlob'})
 
 
 def main():
