@@ -19,7 +19,7 @@ namespace SELDELOR.Genie.UpdateInstaller
     public partial class MainForm : Form
     {
         private const string InstallFile = "Install.bat";
-        private const string UpdatesRoute = @"Deployments\Updates";
+        private static readonly string UpdatesRoute = Path.Combine("Deployments", "Updates");
         private const string DevContainer = "genie";
         private readonly string _apiBaseUrl;
         private string _accessToken;
