@@ -254,12 +254,19 @@ public partial class ControlPanel : Form
 
     private static void StartTheStateMachineService()
     {
-        var controller = GetTheStateMachineService();
-        // Starts the service only from Stopped; any other status, such as a pending stop, leaves
-        // it as is.
-        if (controller.Status == ServiceControllerStatus.Stopped)
+        try
         {
-            controller.Start();
+            var controller = GetTheStateMachineService();
+            // Starts the service only from Stopped; any other status, such as a pending stop,
+            // leaves it as is.
+            if (controller.Status == ServiceControllerStatus.Stopped)
+            {
+                controller.Start();
+            }
+        }
+        catch (Exception ex)
+        {
+            Logger.Error(ex);
         }
     }
 

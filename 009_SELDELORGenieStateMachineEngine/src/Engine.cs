@@ -1,5 +1,4 @@
 using SELDELOR.Genie.ApiRequestService;
-using SELDELOR.Genie.Shared.ExtensionMethods;
 using SELDELOR.Genie.Shared.Models;
 using SELDELOR.Genie.StateMachineEngine.StateChangeHandlers;
 using NLog;
@@ -230,12 +229,12 @@ namespace SELDELOR.Genie.StateMachineEngine
                             if (Engine.GEDS.Inst.Kiosk.Mode == KioskModeType.Kiosk && Engine.GEDS.Inst.State == DisplayStateType.GenieInfoManualMediaItemState)
                             {
                                 var bh = new GenieInfoManualMediaItemHandler();
-                                _ = bh.HandleSpecialAction(SpecialActionType.MediaEndedAction, message);
+                                bh.HandleSpecialAction(SpecialActionType.MediaEndedAction, message);
                             }
                             else if (Engine.GEDS.Inst.Kiosk.Mode == KioskModeType.Kiosk && Engine.GEDS.Inst.State == DisplayStateType.PromotionalState)
                             {
                                 var bh = new PromotionalHandler(_apiRequest);
-                                _ = bh.HandleSpecialAction(SpecialActionType.MediaEndedAction, message);
+                                bh.HandleSpecialAction(SpecialActionType.MediaEndedAction, message);
                             }
 
                             // Memory album and user message playback belong to a resident session,
@@ -245,18 +244,21 @@ namespace SELDELOR.Genie.StateMachineEngine
                                 if (Engine.GEDS.Inst.State == DisplayStateType.MemoryAlbumItemState)
                                 {
                                     var bh = new MemoryAlbumMediaItemHandler(_apiRequest);
-                                    _ = bh.HandleSpecialAction(SpecialActionType.MediaEndedAction, message);
+                                    bh.HandleSpecialAction(SpecialActionType.MediaEndedAction, message);
                                 }
                                 else if (Engine.GEDS.Inst.State == DisplayStateType.UserMessageState)
                                 {
                                     var bh = new UserMessageHandler(_apiRequest);
-                                    _ = bh.HandleSpecialAction(SpecialActionType.MediaEndedAction, message);
+                                    bh.HandleSpecialAction(SpecialActionType.MediaEndedAction, message);
                                 }
                             }
                         }
 
                         break;
                     }
+                    case InternalEngineActionType.ShutdownSoftware:
+                        Engine.GEDS.Inst.State = DisplayStateType.Shutdown;
+                        break;
                     case InternalEngineActionType.None:
                     {
                         break;

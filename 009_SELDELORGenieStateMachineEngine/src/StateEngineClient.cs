@@ -523,10 +523,11 @@ namespace SELDELOR.Genie.StateMachineEngine
         /// <returns></returns>
         private bool ChangeState(UserActionType actionType, object stateData = null)
         {
-            // Timers are reset before the engine processes the action, so the mode checked is the
-            // one before the change.
+            // Timers are reset after the engine processes the action, so the mode checked is the
+            // one the action leads to (entering the info view starts its timeout).
+            var result = Engine.ProcessUserAction(actionType, stateData);
             ResetTimers();
-            return Engine.ProcessUserAction(actionType, stateData);
+            return result;
         }
 
         public void ChangeStateToAmbientMode()
@@ -665,6 +666,18 @@ namespace SELDELOR.Genie.StateMachineEngine
                     case (int)ButtonActionType.RecordVoiceMessage:
                         sendToDisplay = ChangeState(UserActionType.RecordVoiceStart);
                         break;
+                    case (int)ButtonActionType.PhoneBook:
+                        sendToDisplay = ChangeState(UserActionType.PhoneBookAction);
+                        break;
+                    case (int)ButtonActionType.MemoryAlbums:
+                        sendToDisplay = ChangeState(UserActionType.MemoryAlbumAction);
+                        break;
+                    case (int)ButtonActionType.GenieInfo:
+                        sendToDisplay = ChangeState(UserActionType.ManualButtonPressed);
+                        break;
+                    case (int)ButtonActionType.Go:
+                        sendToDisplay = ChangeState(UserActionType.ListenButtonPressed);
+                        break;
                     case (int)ButtonActionType.KillDisplay:
                         sendToDisplay = KillDisplay();
                         break;
@@ -726,8 +739,9 @@ namespace SELDELOR.Genie.StateMachineEngine
                     Engine.ProcessInternalEngineAction(InternalEngineActionType.SetMediaPlayState, displayMediaStatusMessage);
                     SendCurrentDisplayStateMessage("ProcessMediaStatusChange: SetMediaPlayState");
                     break;
-                // The end of a video and its elapsed-time updates change the engine state without
-                // a display update.
+                // A pause, the end of a video and its elapsed-time updates change the engine state
+                // without a display update.
+                case MediaStatusType.Paused:
                 case MediaStatusType.VideoEnded:
                     Engine.ProcessInternalEngineAction(InternalEngineActionType.SetMediaPlayState, displayMediaStatusMessage);
                     break;

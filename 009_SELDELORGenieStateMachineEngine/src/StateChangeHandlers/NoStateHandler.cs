@@ -13,6 +13,12 @@ namespace SELDELOR.Genie.StateMachineEngine.StateChangeHandlers
             HandlerForState = DisplayStateType.NoState;
         }
 
+        public override bool TransferFromHandler(DisplayStateType fromHandler, UserActionType userActionType = UserActionType.NoAction)
+        {
+            CurrentState.TransferredFromHandlerForStateType = fromHandler;
+            return HandleUserAction(userActionType);
+        }
+
         public override bool HandleUserAction(UserActionType userActionType, object actionData = null)
         {
             CurrentState.Kiosk.Mode = KioskModeType.Fallow;
