@@ -1,0 +1,106 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Xunit;
+
+namespace SELDELOR.Genie.Tests
+{
+    /// <summary>
+    /// Runs the controller service under mono-service with the panel stand-in and queue folders in
+    /// a temp root.
+    /// </summary>
+    public class ControllerServiceTests : IDisposable
+    {
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "genie-controller-" + Guid.NewGuid().ToString("N"));
+        private readonly Process _service;
+
+        public ControllerServiceTests()
+        {
+            foreach (var queue in KioskFixture.QueueNames) Directory.CreateDirectory(Queue(queue));
+            Panel();
+            var bin = Path.Combine(HubFixture.RepoRoot, "003_SELDELORGenieControllerService", "bin", "Debug", "net48");
+            var start = new ProcessStartInfo("mono-service", $"--no-daemon -l:\"{Path.Combine(_root, "lock")}\" -d:\"{bin}\" SELDELOR.Genie.ControllerService.exe") { UseShellExecute = false };
+            start.EnvironmentVariables["GENIE_MSMQ_ROOT"] = Path.Combine(_root, "msmq");
+            start.EnvironmentVariables["GENIE_PANEL_FILE"] = Path.Combine(_root, "panel.txt");
+            _service = Process.Start(start);
+            Thread.Sleep(1500);
+        }
+
+        public void Dispose()
+        {
+            if (!_service.HasExited) _service.Kill();
+            _service.WaitForExit();
+        }
+
+        private string Queue(string name) => Path.Combine(_root, "msmq", "private$", name);
+
+        /// <summary>
+        /// Sets the panel's buttons: the given ones down, the handset (9) on its cradle, the rest up.
+        /// </summary>
+        private void Panel(params int[] down)
+        {
+            var states = Enumerable.Range(0, 32).Select(i => i == 9 || down.Contains(i) ? '1' : '0').ToArray();
+            File.WriteAllText(Path.Combine(_root, "panel.tmp"), new string(states));
+            File.Copy(Path.Combine(_root, "panel.tmp"), Path.Combine(_root, "panel.txt"), true);
+            Thread.Sleep(400);
+        }
+
+        private void SendReady(bool isReady)
+        {
+            File.WriteAllText(Path.Combine(Queue("genie-sms-controller"), $"{DateTime.UtcNow.Ticks}.msg"), $"{{\"IsReady\":{isReady.ToString().ToLowerInvariant()}}}");
+            Thread.Sleep(800);
+        }
+
+        private string[] Posted(string queue) =>
+            Directory.GetFiles(Queue(queue), "*.msg").OrderBy(f => Path.GetFileName(f), StringComparer.Ordinal).Select(File.ReadAllText).ToArray();
+
+        [Fact]
+        public void AfterTheReadyMessageTheStartupMessagesArePostedAndAPressIsPostedOnce()
+        {
+            Panel(3);
+            Panel();
+            Assert.Empty(Posted("genie-controller-buttons"));
+
+            SendReady(true);
+            Assert.Equal(new[] { "{\"ButtonId\":9,\"State\":true,\"IsPhone\":true}" }, Posted("genie-controller-buttons"));
+            Assert.Equal(new[] { "{\"Value\":0,\"State\":false,\"IsManager\":false}" }, Posted("genie-controller-keycard"));
+
+            Panel(3);
+            Panel();
+            Assert.Equal("{\"ButtonId\":3,\"State\":true,\"IsPhone\":false}", Posted("genie-controller-buttons").Last());
+            Assert.Equal(2, Posted("genie-controller-buttons").Length);
+        }
+
+        [Fact]
+        public void TwoButtonsPressedInOnePollPostNothing()
+        {
+            SendReady(true);
+            Panel(1, 2);
+
+            Assert.Single(Posted("genie-controller-buttons"));
+        }
+
+        [Fact]
+        public void AnInsertedCardPostsItsCodeWithTheManagerFlag()
+        {
+            SendReady(true);
+            // Card code 5 on buttons 14-29 (most significant first), card in (0), manager (13).
+            Panel(0, 13, 27, 29);
+
+            Assert.Equal("{\"Value\":5,\"State\":true,\"IsManager\":true}", Posted("genie-controller-keycard").Last());
+        }
+
+        [Fact]
+        public void ANotReadyMessageStopsPolling()
+        {
+            SendReady(true);
+            SendReady(false);
+            Panel(4);
+
+            Assert.Single(Posted("genie-controller-buttons"));
+            Assert.Single(Posted("genie-controller-keycard"));
+        }
+    }
+}
