@@ -18,25 +18,4 @@ namespace SELDELOR.Genie.StateMachineEngine
         void ProcessButtonAction(int buttonId, bool buttonState);
         void ProcessMediaStatusChange(DisplayMediaStatusMessage displayMediaStatusMessage);
     }
-
-    /// <summary>
-    /// Why the kiosk is bootstrapped again: the key card whose activation resumes afterwards.
-    /// </summary>
-    public class BootstrapEventArgs : EventArgs
-    {
-        public int ActivateKeyCardId { get; set; }
-        public bool KioskManagerActivation { get; set; }
-    }
-
-    /// <summary>
-    /// What a resident's activation brings from the Hub, converted to display state.
-    /// </summary>
-    public class ResidentActivationState
-    {
-        public bool ResidentActivated { get; set; }
-        public System.Collections.Generic.List<ResidentMessageState> Messages { get; set; }
-        public System.Collections.Generic.List<ResidentUserState> Users { get; set; }
-        public System.Collections.Generic.List<string> PhoneBookUserIds { get; set; }
-        public MemoryAlbumCollectionState Playlists { get; set; }
-    }
 }
