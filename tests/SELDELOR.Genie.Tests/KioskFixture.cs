@@ -66,11 +66,19 @@ namespace SELDELOR.Genie.Tests
         /// <summary>
         /// The newest state on the display's queue, read as the display reads it.
         /// </summary>
-        public GenieDisplayState LastDisplayState() => DisplayStates().LastOrDefault();
+        public GenieDisplayState LastDisplayState()
+        {
+            var last = DisplayStateFiles().LastOrDefault();
+            return last == null ? null : ReadDisplayState(last);
+        }
 
-        public IEnumerable<GenieDisplayState> DisplayStates() =>
-            Directory.GetFiles(Queue("genie-sms-display"), "*.msg").OrderBy(f => Path.GetFileName(f), StringComparer.Ordinal)
-                .Select(f => JsonSerializer.Deserialize<GenieDisplayState>(File.ReadAllText(f), new JsonSerializerOptions { PropertyNameCaseInsensitive = true, IncludeFields = true }));
+        public IEnumerable<GenieDisplayState> DisplayStates() => DisplayStateFiles().Select(ReadDisplayState);
+
+        private IEnumerable<string> DisplayStateFiles() =>
+            Directory.GetFiles(Queue("genie-sms-display"), "*.msg").OrderBy(f => Path.GetFileName(f), StringComparer.Ordinal);
+
+        private static GenieDisplayState ReadDisplayState(string file) =>
+            JsonSerializer.Deserialize<GenieDisplayState>(File.ReadAllText(file), new JsonSerializerOptions { PropertyNameCaseInsensitive = true, IncludeFields = true });
 
         public void Button(int buttonId) =>
             Sms.ButtonPressReceived(this, new MessageEventArgs { MessageBody = JsonSerializer.Serialize(new ButtonMessage { ButtonId = buttonId, State = true }) });

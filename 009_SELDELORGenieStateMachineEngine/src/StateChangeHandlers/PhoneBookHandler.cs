@@ -45,10 +45,11 @@ namespace SELDELOR.Genie.StateMachineEngine.StateChangeHandlers
         public override bool HandleUserAction(UserActionType userActionType, object actionData = null)
         {
             var contacts = CurrentState.Resident.PhoneBook.Users;
+            var selected = SelectedContact;
             switch (userActionType)
             {
                 case UserActionType.Next:
-                    var next = contacts.IndexOf(SelectedContact) + 1;
+                    var next = contacts.IndexOf(selected) + 1;
                     if (next >= contacts.Count)
                     {
                         return TransferControlToWelcome(HandlerForState);
@@ -57,21 +58,21 @@ namespace SELDELOR.Genie.StateMachineEngine.StateChangeHandlers
                     SetSelectedResidentUser(contacts[next].UserId);
                     return true;
                 case UserActionType.ListenButtonPressed:
-                    if (SelectedContact == null || !SelectedContact.MessageIds.Any())
+                    if (selected == null || !selected.MessageIds.Any())
                     {
                         return false;
                     }
 
-                    CurrentState.Resident.MessageViewer.OrderedMessageIds = SelectedContact.MessageIds.ToList();
+                    CurrentState.Resident.MessageViewer.OrderedMessageIds = selected.MessageIds.ToList();
                     CurrentState.Resident.MessageViewer.PreviousDisplayState = DisplayStateType.PhoneBookViewer;
                     return TransferControlToUserMessages(HandlerForState);
                 case UserActionType.PhoneOffHook:
-                    if (SelectedContact == null)
+                    if (selected == null)
                     {
                         return true;
                     }
 
-                    CurrentState.Resident.SendMessageToUser.UserId = SelectedContact.UserId;
+                    CurrentState.Resident.SendMessageToUser.UserId = selected.UserId;
                     return new SendMessageToUserHandler().TransferFromHandler(HandlerForState);
                 case UserActionType.PhoneOnHook:
                     return true;
