@@ -88,7 +88,7 @@ namespace SELDELOR.Genie.ApiClient.Clients
         {
             var baseException = e.GetBaseException();
 
-            return baseException.Message.StartsWith("The remote name could not be resolved") || baseException.Message.StartsWith("A socket operation was attempted to an unreachable host");
+            return baseException.Message.StartsWith("The remote name could not be resolved") || baseException.Message.StartsWith("No such host is known") || baseException.Message.StartsWith("A socket operation was attempted to an unreachable host");
         }
     }
 }

@@ -88,6 +88,7 @@ namespace SELDELOR.Genie.StateMachineEngine
         private void StartGenieInfoModeTimer()
         {
             Logger.Info($"New information view timer.\nThe timer elapses in {GenieInfoTimeoutMinutes} minutes.");
+            DestroyGenieInfoModeTimer();
             _genieInfoModeTimer = new Timer()
             {
                 Interval = 60000 * GenieInfoTimeoutMinutes, // From minutes to milliseconds
@@ -95,7 +96,6 @@ namespace SELDELOR.Genie.StateMachineEngine
             };
 
             _genieInfoModeTimer.Elapsed += OnGenieInfoModeTimerElapsed;
-            _genieInfoModeTimer.Stop();
             _genieInfoModeTimer.Start();
         }
 
@@ -1393,7 +1393,11 @@ namespace SELDELOR.Genie.StateMachineEngine
                 }
 
                 StartGenieInfoModeTimer(); // This will cancel and reset any prior timer
+                return;
             }
+
+            // An action that leaves the info view ends its timeout.
+            DestroyGenieInfoModeTimer();
         }
         #endregion
     }

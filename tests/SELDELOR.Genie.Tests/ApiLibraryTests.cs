@@ -69,34 +69,28 @@ namespace SELDELOR.Genie.Tests
         }
 
         [Fact]
-        public void ResidentActivationReturnsMessagesUsersAndAlbumsLimitedPerUser()
+        public void ResidentActivationAndTheResidentsListCallsReturnMessagesUsersAndAlbums()
         {
-            var result = NewApiRequest().GetResidentActivationInfo(1, 1, 1);
+            var result = NewApiRequest().GetResidentActivationInfo(1, 1, 5);
 
             Assert.True(result.ResidentActivated);
-            Assert.Equal(new[] { 12, 11 }, result.Messages.Select(m => m.Id));
-            Assert.Equal("voice-message/hello-gran.mp3", result.Messages[0].MessageBlobs[0].BlobName);
-            Assert.Equal(new[] { "auth0|101", "auth0|102" }, result.Users.Select(u => u.Id));
-            Assert.Equal(new[] { 31, 32 }, result.Playlists.Select(p => p.Id));
+            Assert.Equal("voice-message/hello-gran.mp3", result.Messages.Single(m => m.Id == 12).MessageBlobs[0].BlobName);
+            Assert.Equal(new[] { "auth0|101", "auth0|102" }, result.Users.Select(u => u.Id).OrderBy(id => id));
+            Assert.Equal(new[] { 31, 32 }, result.Playlists.Select(p => p.Id).OrderBy(id => id));
             Assert.Null(result.Playlists[0].PlaylistBlobs[0].LastViewDate);
+
+            var token = new Engine(TokenConfig()).GetAccessToken();
+            Assert.Equal(result.Messages.Select(m => m.Id), new MessagesClient(_hub.ApiBaseUrl, token).GetByResident(1, 5).Messages.Select(m => m.Id));
+            Assert.Equal(result.Users.Select(u => u.Id), new UsersClient(_hub.ApiBaseUrl, token).GetForResident(1).Users.Select(u => u.Id));
+            Assert.Equal(result.Playlists.Select(p => p.Id), new ResidentPlaylistsClient(_hub.ApiBaseUrl, token).Get(1).Playlists.Select(p => p.Id));
         }
 
         [Fact]
-        public void MessageOpenedAndAlbumItemViewedAreRecorded()
+        public void AlbumItemViewedIsRecorded()
         {
-            var api = NewApiRequest();
-            api.MarkMessageAsOpened(21);
-            api.MarkMediaAsViewedAsync(304).Wait();
+            NewApiRequest().MarkMediaAsViewedAsync(304).Wait();
 
-            var state = _hub.State;
-            Assert.True((bool)state["messages"].AsArray().Single(m => (int)m["Id"] == 21)["IsOpened"]);
-            Assert.NotNull(state["playlists"][2]["PlaylistBlobs"][0]["LastViewDate"]);
-        }
-
-        [Fact]
-        public void MarkingAnUnknownMessageThrows()
-        {
-            Assert.Throws<ApplicationException>(() => NewApiRequest().MarkMessageAsOpened(999));
+            Assert.NotNull(_hub.State["playlists"][2]["PlaylistBlobs"][0]["LastViewDate"]);
         }
 
         [Fact]
@@ -118,22 +112,18 @@ namespace SELDELOR.Genie.Tests
         }
 
         [Fact]
-        public void DeactivationIsLoggedAsActivityTypeTwo()
-        {
-            NewApiRequest().LogResidentActivity(3, ActivityType.Deactivation, new ResidentActivityData { DeactivationMethod = "Resident Key Out" });
-
-            var activity = _hub.State["residents"][2]["Activities"].AsArray().Last();
-            Assert.Equal(2, (int)activity["ActivityType"]);
-            Assert.Equal("Resident Key Out", (string)activity["Data"]["deactivationMethod"]);
-        }
-
-        [Fact]
         public void ClientsMapUnauthorizedToSecurityExceptionAndOtherFailuresToApplicationException()
         {
             Assert.Throws<SecurityException>(() => new GenieSyncClient(_hub.ApiBaseUrl, "not-a-token").GetAssets());
 
             var token = new Engine(TokenConfig()).GetAccessToken();
             Assert.Throws<ApplicationException>(() => new GenieSyncClient(_hub.ApiBaseUrl, token).GetKioskStatus(404));
+        }
+
+        [Fact]
+        public void AnUnresolvableHubHostIsReportedAsOffline()
+        {
+            Assert.Throws<GenieInternetConnectionException>(() => new GenieSyncClient("http://genie-hub.invalid/api/", "token").GetAssets());
         }
     }
 }

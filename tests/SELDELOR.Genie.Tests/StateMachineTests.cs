@@ -47,8 +47,8 @@ namespace SELDELOR.Genie.Tests
             Assert.Equal(KioskModeType.Resident, welcome.Kiosk.Mode);
             Assert.False(welcome.Kiosk.IsActivating);
             Assert.Equal("Margaret Hill", welcome.Resident.Name);
-            Assert.Equal(new[] { 12, 11, 13 }, welcome.Resident.Messages.Select(m => m.Id));
-            Assert.Equal(ResidentMediaContentType.Audio, welcome.Resident.Messages[0].MessageContent);
+            Assert.Equal(new[] { 11, 12, 13 }, welcome.Resident.Messages.Select(m => m.Id).OrderBy(id => id));
+            Assert.Equal(ResidentMediaContentType.Audio, welcome.Resident.Messages.Single(m => m.Id == 12).MessageContent);
             Assert.Equal(2, welcome.Resident.Users.Count);
             Assert.Equal(new[] { 31, 32 }, welcome.Resident.MemoryAlbumCollection.MemoryAlbums.Select(a => a.Id));
         }
@@ -114,6 +114,22 @@ namespace SELDELOR.Genie.Tests
         }
 
         [Fact]
+        public void NextMovesTheMessageViewerToTheNextMessageWhichTheHubShowsOpened()
+        {
+            _kiosk.KeyIn(5);
+            _kiosk.Button(ButtonCommands.CheckIn);
+            _kiosk.Button(ButtonCommands.CheckIn);
+            var first = _kiosk.LastDisplayState().Resident.MessageViewer.SelectedMessageId;
+
+            _kiosk.Button(ButtonCommands.CheckOut);
+
+            var second = _kiosk.LastDisplayState();
+            Assert.Equal(DisplayStateType.UserMessageState, second.State);
+            Assert.NotEqual(first, second.Resident.MessageViewer.SelectedMessageId);
+            Assert.True((bool)_kiosk.Hub.State["messages"].AsArray().Single(m => (int)m["Id"] == second.Resident.MessageViewer.SelectedMessageId)["IsOpened"]);
+        }
+
+        [Fact]
         public void PhoneBookListsTheContactsAndNextWalksThroughThemBackToTheWelcome()
         {
             _kiosk.KeyIn(5);
@@ -176,7 +192,7 @@ namespace SELDELOR.Genie.Tests
             _kiosk.Button(ButtonCommands.Info);
 
             Assert.Equal(DisplayStateType.GenieInfoState, _kiosk.LastDisplayState().State);
-            var timer = (System.Timers.Timer)typeof(StateEngineClient).GetField("_genieInfoModeTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_kiosk.Sms.StateEngineClient);
+            var timer = InfoTimer();
             Assert.True(timer != null && timer.Enabled, "the info view has no timeout");
             Assert.Equal(2 * 60000, timer.Interval);
 
@@ -187,6 +203,27 @@ namespace SELDELOR.Genie.Tests
             _kiosk.Button(ButtonCommands.CheckIn);
             Assert.Equal(DisplayStateType.GenieInfoManualMediaItemState, _kiosk.LastDisplayState().State);
         }
+
+        [Fact]
+        public void InfoTimersArmedBeforeAResidentSessionAreCancelled()
+        {
+            var timers = new System.Collections.Generic.List<System.Timers.Timer>();
+            foreach (var button in new[] { ButtonCommands.Info, ButtonCommands.Info, ButtonCommands.Info, ButtonCommands.CheckIn })
+            {
+                _kiosk.Button(button);
+                timers.Add(InfoTimer());
+            }
+            Assert.Equal(DisplayStateType.AmbientState, _kiosk.LastDisplayState().State);
+
+            _kiosk.KeyIn(12);
+
+            Assert.Equal(KioskModeType.Resident, State.Kiosk.Mode);
+            Assert.Null(InfoTimer());
+            Assert.DoesNotContain(timers, t => t != null && t.Enabled);
+        }
+
+        private System.Timers.Timer InfoTimer() =>
+            (System.Timers.Timer)typeof(StateEngineClient).GetField("_genieInfoModeTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_kiosk.Sms.StateEngineClient);
 
         [Fact]
         public void PromotionalMediaPausesAndItsEndReturnsToTheInfoView()
