@@ -126,14 +126,15 @@ namespace SELDELOR.Genie.Kiosk
             Logger.Trace("PrepareToHandleDisplayStateChanges()");
 
             Logger.Debug("Creating required message queues");
+            // Stale state messages are purged before the listener starts, so an old state is not
+            // applied after a restart.
             _messageQueueSmsDisplay = new CustomMessageQueue(new CustomMessageQueueArgs
             {
                 QueueName = MessageQueueType.StateDisplay,
+                Purge = true,
                 MessageReceivedCallback = NewDisplayStateReceived
 
             }); // RECEIVE STATE CHANGE MESSAGES FROM THE STATE MACHINE SERVICE (SMS)
-            // Stale state messages are purged so an old state is not applied after a restart.
-            _messageQueueSmsDisplay.DeleteAllMessagesInQueue();
             Logger.Debug(string.Format("Listener:{0}", MessageQueueType.StateDisplay));
 
             _messageQueueDisplaySms = new CustomMessageQueue(new CustomMessageQueueArgs
@@ -210,7 +211,7 @@ namespace SELDELOR.Genie.Kiosk
             var ffMpegFolder = ConfigurationManager.AppSettings["ffmpegFolder"];
             // A rooted ffmpegFolder value replaces the base directory, because Path.Combine keeps
             // the last rooted part.
-            _ffMpegExeFullPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ffMpegFolder);
+            _ffMpegExeFullPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ffMpegFolder ?? string.Empty);
             
             if (!File.Exists(Path.Combine(_ffMpegExeFullPath, "ffmpeg.exe")))
             {
@@ -228,6 +229,19 @@ namespace SELDELOR.Genie.Kiosk
         /// the view manager.
         /// </summary>
         private IGenieViewManager GenieViewManager => _genieViewManager ?? (_genieViewManager = Container.Resolve<IGenieViewManager>());
+
+        /// <summary>
+        /// The view manager, and the views that the handlers navigate to by name and that the main
+        /// window does not already hold.
+        /// </summary>
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterSingleton<IGenieViewManager, GenieViewManager>();
+            containerRegistry.RegisterForNavigation<GenieInfoView>(GenieInfoViewModel.ViewName);
+            containerRegistry.RegisterForNavigation<GenieInfoManualCarouselView>(GenieInfoManualCarouselViewModel.ViewName);
+            containerRegistry.RegisterForNavigation<GenieInfoManualMediaItemView>(GenieInfoManualMediaItemViewModel.ViewName);
+            containerRegistry.RegisterForNavigation<PromotionalView>(PromotionalViewModel.ViewName);
+        }
 
         protected override Window CreateShell()
         {

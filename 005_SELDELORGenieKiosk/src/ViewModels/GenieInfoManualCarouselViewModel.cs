@@ -1,10 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Linq;
 using SELDELOR.Genie.Kiosk.Shared;
-using SELDELOR.Genie.Kiosk.Shared.Constants;
 using SELDELOR.Genie.Kiosk.Views;
-using SELDELOR.Genie.Shared.Constants;
-using SELDELOR.Genie.Shared.Extensions;
 using SELDELOR.Genie.Shared.Helpers;
 using SELDELOR.Genie.Shared.Models;
 using Prism.Commands;
@@ -95,9 +92,9 @@ namespace SELDELOR.Genie.Kiosk.ViewModels
         }
 
         /// <summary>
-        /// Throws if ManualList has not been assigned.
+        /// Whether the carousel, filled on activation, holds any manual.
         /// </summary>
-        public bool HasManuals => ManualList.Count > 0;
+        public bool HasManuals => InfoManualsDataSource != null && InfoManualsDataSource.Count > 0;
 
         public bool NoManuals => !HasManuals;
 

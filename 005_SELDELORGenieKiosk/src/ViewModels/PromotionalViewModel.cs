@@ -3,15 +3,13 @@ using System.IO;
 using System.Linq;
 using System.Windows.Threading;
 using SELDELOR.Genie.Kiosk.Shared;
-using SELDELOR.Genie.Kiosk.Shared.Constants;
 using SELDELOR.Genie.Kiosk.Views;
 using SELDELOR.Genie.Shared;
-using SELDELOR.Genie.Shared.Constants;
-using SELDELOR.Genie.Shared.Extensions;
 using SELDELOR.Genie.Shared.Helpers;
 using SELDELOR.Genie.Shared.Models;
 using Prism.Commands;
 using Prism.Regions;
+using Unosquare.FFME.Common;
 
 namespace SELDELOR.Genie.Kiosk.ViewModels
 {
@@ -34,6 +32,8 @@ namespace SELDELOR.Genie.Kiosk.ViewModels
         bool _isPlayingVideo;
         Uri _blobUri;
         DelegateCommand<IPromotionalService> _userControlOnLoadedCommand;
+        DelegateCommand<MediaOpenedEventArgs> _mediaElementOnOpenedCommand;
+        DelegateCommand<EventArgs> _mediaElementOnEndedCommand;
         string _xPress;
         string _xFor;
         string _xThisManual;
@@ -89,6 +89,23 @@ namespace SELDELOR.Genie.Kiosk.ViewModels
                     if (!_isUserControlLoaded) { Play(); }
                 _isUserControlLoaded = true;
             }) );
+
+        /// <summary>
+        /// Play follows the media's opening after a short delay on the UI thread.
+        /// </summary>
+        public DelegateCommand<MediaOpenedEventArgs> MediaElementOnOpenedCommand => _mediaElementOnOpenedCommand ??
+            (_mediaElementOnOpenedCommand = new DelegateCommand<MediaOpenedEventArgs>(_ => _mediaReadyTimer.Start()));
+
+        /// <summary>
+        /// The end of the media is reported, so the service moves on to the next item or back to
+        /// the info view.
+        /// </summary>
+        public DelegateCommand<EventArgs> MediaElementOnEndedCommand => _mediaElementOnEndedCommand ??
+            (_mediaElementOnEndedCommand = new DelegateCommand<EventArgs>(_ =>
+            {
+                IsPlayingVideo = false;
+                SendSmsMediaStatusMessage(MediaStatusType.Ended, BlobUri);
+            }));
 
         public bool IsVideoBlob => BlobUrlHelper.GetMimeTypeName(Blob?.ContentType) == "video";
 
@@ -156,6 +173,7 @@ namespace SELDELOR.Genie.Kiosk.ViewModels
             Stop();
             BlobUri = new Uri(localUri);
             OpenCommand.Execute(BlobUri);
+            IsPlayingVideo = true;
             // Accessing OpenCommand does not create PlayCommand, so this alternative play action
             // is installed only if PlayCommand has never been read.
             if (_playCommand == null)
@@ -216,7 +234,7 @@ namespace SELDELOR.Genie.Kiosk.ViewModels
 
         #region IView
 
-        public string Name { get; }
+        public string Name => ViewName;
 
         public event EventHandler IsActiveChanged;
 
@@ -227,18 +245,6 @@ namespace SELDELOR.Genie.Kiosk.ViewModels
             GetLogger().Trace("PromotionalView : Activated");
             // Without a display state there is no kiosk data, so nothing is restored or loaded.
             if (DisplayState == null) { return; }
-            // Restores the player from the blob chosen on the previous activation; the blob for
-            // this activation is picked below.
-            if (_isUserControlLoaded && Blob != null)
-            {
-                switch (Blob.MediaPlayerStatus)
-                {
-                    case MediaStatusType.None: Play(); break;
-                    case MediaStatusType.Playing: Play(); break;
-                    case MediaStatusType.Paused: Pause(); break;
-                    case MediaStatusType.Stopped: Stop(); break;
-                }
-            }
 
             // Localized prompts are loaded once; XPress being null marks the first activation.
             if (XPress == null)
@@ -257,6 +263,19 @@ namespace SELDELOR.Genie.Kiosk.ViewModels
             {
                 GetLogger().Error("PromotionalViewModel.Activated() - internal error:No selected BLOB.");
                 return;
+            }
+
+            // The player follows the status of the blob selected in this state. Playing resumes a
+            // paused player only: the state that reports its own play comes back here too.
+            if (_isUserControlLoaded)
+            {
+                switch (Blob.MediaPlayerStatus)
+                {
+                    case MediaStatusType.None: Play(); break;
+                    case MediaStatusType.Playing: if (!IsPlayingVideo) { IsPlayingVideo = true; PlayCommand.Execute(); } break;
+                    case MediaStatusType.Paused: Pause(); break;
+                    case MediaStatusType.Stopped: Stop(); break;
+                }
             }
 
             // Replay and progress flags only apply to video blobs.

@@ -14,9 +14,9 @@ namespace SELDELOR.Genie.Kiosk.Views
         static extern bool MoveWindow(System.IntPtr hWnd, int x, int y, int nWidth, int nHeight, bool bRepaint);
 
         /// <summary>
-        /// Never assigned, so it keeps its default of an empty rectangle at the origin.
+        /// The bounds of the first screen, which the window fills.
         /// </summary>
-        readonly System.Drawing.Rectangle _screenRectangle;
+        readonly System.Drawing.Rectangle _screenRectangle = ScreenHandlerHelper.GetScreen(string.Empty).Bounds;
 
         public MainWindow(IRegionManager regionManager)
         {

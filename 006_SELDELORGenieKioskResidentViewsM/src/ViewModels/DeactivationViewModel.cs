@@ -1,5 +1,4 @@
 using SELDELOR.Genie.Kiosk.Shared;
-using SELDELOR.Genie.Shared.LogManagement;
 using Prism;
 using Prism.Regions;
 using System;

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using SELDELOR.Genie.Kiosk.Shared;
 using SELDELOR.Genie.Shared;
-using SELDELOR.Genie.Shared.LogManagement;
 using Prism.Regions;
 using Unosquare.FFME.Common;
 

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using SELDELOR.Genie.Kiosk.ResidentViewsModule.ViewModels;
 using SELDELOR.Genie.Kiosk.Shared;
 using SELDELOR.Genie.Shared;
-using SELDELOR.Genie.Shared.LogManagement;
 using Prism.Regions;
 
 namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.Views

@@ -6,7 +6,6 @@ using System.Text;
 using System.Windows.Threading;
 using SELDELOR.Genie.Kiosk.ResidentViewsModule.WPFCarouselControl;
 using SELDELOR.Genie.Kiosk.Shared;
-using SELDELOR.Genie.Shared.LogManagement;
 using NLog;
 
 namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.VoiceRecorder

@@ -23,8 +23,7 @@ namespace SELDELOR.Genie.Shared.Helpers
         /// </summary>
         public static ResidentMediaContentType GetContentType(string contentType)
         {
-            var type = contentType?.Split('/')[0].ToLowerInvariant();
-            return type switch
+            return GetMimeTypeName(contentType) switch
             {
                 "image" => ResidentMediaContentType.Image,
                 "video" => ResidentMediaContentType.Video,
@@ -32,6 +31,18 @@ namespace SELDELOR.Genie.Shared.Helpers
                 _ => ResidentMediaContentType.None
             };
         }
+
+        /// <summary>
+        /// The major part of a MIME type: "video/mp4" gives "video"; null gives null.
+        /// </summary>
+        public static string GetMimeTypeName(string contentType) => contentType?.Split('/')[0].ToLowerInvariant();
+
+        /// <summary>
+        /// The cover of a manual is its synced thumbnail: manuals\video\guide.mp4 has
+        /// manuals\video\thumbnail\guide.jpg.
+        /// </summary>
+        public static string ManualCoverUrl(string blobName) =>
+            GetLocalPath("manuals", Path.Combine(Path.GetDirectoryName(blobName) ?? string.Empty, "thumbnail", Path.GetFileNameWithoutExtension(blobName) + ".jpg"));
 
         /// <summary>
         /// The synced picture of a user: assets\user\&lt;id without "auth0|"&gt;\small or \large.

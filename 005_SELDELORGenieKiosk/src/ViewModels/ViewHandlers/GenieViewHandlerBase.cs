@@ -1,0 +1,55 @@
+using System;
+using System.Linq;
+using SELDELOR.Genie.Shared.Models;
+using Prism.Ioc;
+using Prism.Regions;
+
+namespace SELDELOR.Genie.Kiosk.ViewModels.ViewHandlers
+{
+    /// <summary>
+    /// Base of the handlers that put a kiosk mode's views into the regions. The display state is
+    /// the one the view manager has just put into the main region's context.
+    /// </summary>
+    public abstract class GenieViewHandlerBase
+    {
+        protected GenieViewHandlerBase(IContainerProvider containerProvider, IRegionManager regionManager)
+        {
+            Container = containerProvider;
+            RegionManager = regionManager;
+        }
+
+        protected IContainerProvider Container { get; }
+
+        protected IRegionManager RegionManager { get; }
+
+        protected IGenieDisplayState DisplayState =>
+            RegionManager.Regions.ContainsRegionWithName("MainWindowContentRegion")
+                ? RegionManager.Regions["MainWindowContentRegion"].Context as IGenieDisplayState
+                : null;
+
+        public abstract void HandleView();
+
+        /// <summary>
+        /// Shows the view in the region. A region that does not exist yet (its host view is
+        /// navigated to next) gets the view when it is created.
+        /// </summary>
+        protected void ActivateView(string regionName, Type view)
+        {
+            if (!RegionManager.Regions.ContainsRegionWithName(regionName))
+            {
+                RegionManager.RegisterViewWithRegion(regionName, view);
+                return;
+            }
+
+            var region = RegionManager.Regions[regionName];
+            var existingView = region.Views.FirstOrDefault(v => v.GetType() == view);
+            if (existingView == null)
+            {
+                existingView = Container.Resolve(view);
+                region.Add(existingView);
+            }
+
+            region.Activate(existingView);
+        }
+    }
+}

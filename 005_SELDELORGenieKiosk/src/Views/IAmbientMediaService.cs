@@ -1,0 +1,17 @@
+using System;
+using System.Threading.Tasks;
+
+namespace SELDELOR.Genie.Kiosk.Views
+{
+    /// <summary>
+    /// The ambient view's media player, handed to its view model when the view has loaded.
+    /// </summary>
+    public interface IAmbientMediaService
+    {
+        Task Open(Uri uri);
+
+        Task Play();
+
+        Task Stop();
+    }
+}
