@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Windows;
+using SELDELOR.Genie.Kiosk.Shared;
 using SELDELOR.Genie.Shared.Models;
 using Prism.Ioc;
 using Prism.Regions;
@@ -30,8 +32,9 @@ namespace SELDELOR.Genie.Kiosk.ViewModels.ViewHandlers
         public abstract void HandleView();
 
         /// <summary>
-        /// Shows the view in the region. A region that does not exist yet (its host view is
-        /// navigated to next) gets the view when it is created.
+        /// Shows the view in the region and brings it up to date with the new state. A region that
+        /// does not exist yet (its host view is navigated to next) gets the view when it is
+        /// created.
         /// </summary>
         protected void ActivateView(string regionName, Type view)
         {
@@ -50,6 +53,7 @@ namespace SELDELOR.Genie.Kiosk.ViewModels.ViewHandlers
             }
 
             region.Activate(existingView);
+            ((existingView as FrameworkElement)?.DataContext as IView)?.ReActivate();
         }
     }
 }
