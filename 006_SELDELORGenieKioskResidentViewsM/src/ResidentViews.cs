@@ -1,6 +1,7 @@
 using SELDELOR.Genie.Kiosk.Shared.Resources;
 using SELDELOR.Genie.Kiosk.Shared.Resources.Language;
 using SELDELOR.Genie.Kiosk.ResidentViewsModule.Views;
+using SELDELOR.Genie.Kiosk.ResidentViewsModule.VoiceRecorder;
 using System;
 using System.Reflection;
 using System.Xml;
@@ -19,6 +20,8 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule
         {
             // Register view for navigation
             containerRegistry.RegisterForNavigation<ResidentMainView>("ResidentMainView");
+            // One recorder: its MCI device alias is the same for the whole process.
+            containerRegistry.RegisterSingleton<IGenieVoiceRecorder, GenieVoiceRecorder>();
         }
 
         /// <summary>

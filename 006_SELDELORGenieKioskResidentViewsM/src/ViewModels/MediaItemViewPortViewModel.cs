@@ -62,10 +62,13 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.ViewModels
         }
 
         /// <summary>
-        /// progress bar shall not be visible when media status is ended or when asked to replay
+        /// progress bar shall not be visible when media status is ended or when asked to replay;
+        /// an album item has its own status, a message the viewer's
         /// </summary>
         public bool ProgressBarVisible =>
-            DisplayState.Resident.MessageViewer.SelectedMessageMediaStatus != MediaStatusType.Ended && !AskToReplayMedia;
+            (DisplayState.State == DisplayStateType.ResidentMemoryAlbumMedia
+                ? DisplayState.Resident.MemoryAlbumCollection.MemoryAlbums.FirstOrDefault(a => a.IsSelected)?.AlbumMediaItems.FirstOrDefault(i => i.IsSelected)?.MediaPlayerStatus
+                : DisplayState.Resident.MessageViewer.SelectedMessageMediaStatus) != MediaStatusType.Ended && !AskToReplayMedia;
 
         public bool ShowAudioProgress => MediaTypeAudio && CountdownTimerIsNotActive && IsMediaPlaying && !AskToReplayMedia;
         public bool ShowVideoProgress => MediaTypeVideo && CountdownTimerIsNotActive && IsMediaPlaying && !AskToReplayMedia;
@@ -536,10 +539,13 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.ViewModels
 
         public void Activated()
         {
-            // What to do depends on which view handed over to this one; a transfer from any state
-            // not listed here throws.
+            // What to do depends on which view handed over to this one; the service opens the
+            // message viewer from the new message summary and the phone book. A transfer from any
+            // state not listed here throws.
             switch (DisplayState.TransferredFromHandlerForStateType)
             {
+                case DisplayStateType.NewMessagesState:
+                case DisplayStateType.PhoneBookState:
                 case DisplayStateType.ResidentMessageList:
                 case DisplayStateType.ResidentMessageInbox:
                 case DisplayStateType.ResidentMessageArchive:

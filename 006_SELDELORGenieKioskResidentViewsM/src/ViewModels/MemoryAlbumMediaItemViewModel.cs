@@ -114,11 +114,6 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.ViewModels
                     // sends the slideshow status when playback ends.
                     if (_selectedMediaItem.GenieMediaItem.ContentType != ResidentMediaContentType.Video && _selectedMediaItem.GenieMediaItem.ContentType != ResidentMediaContentType.Audio)
                         return SlideShowTimerStart();
-
-                    // Reached for video or audio in a slideshow; returning false skips loading the
-                    // viewport region in Activated.
-                    GetLogger().Error($"{System.Reflection.MethodBase.GetCurrentMethod()?.Name}: Something is wrong with the slide show timer in memory album {_selectedAlbum.Name}");
-                    return false;
                 }
 
                 return this.MemoryAlbumMediaItem != null;

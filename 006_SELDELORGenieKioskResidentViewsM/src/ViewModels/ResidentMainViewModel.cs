@@ -42,6 +42,8 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.ViewModels
             // Kiosk is checked for null here, but the next line reads it without a check.
             IsImpersonating = kiosk != null && kiosk.IsImpersonating;
             RequestHandsetDown = DisplayState.Kiosk.RequestHandsetDown;
+            // The resident views' texts and flow direction follow the resident's language.
+            SetResidentViewLanguage();
         }
 
         public bool IsActive { get; private set; }

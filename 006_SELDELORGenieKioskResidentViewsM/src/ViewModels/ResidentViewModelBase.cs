@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
@@ -28,6 +29,16 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.ViewModels
         }
 
         public bool IsOffline => KioskIsOffline;
+
+        /// <summary>
+        /// IsOffline follows KioskIsOffline, so its bindings are told when that changes.
+        /// </summary>
+        protected override void OnPropertyChanged(PropertyChangedEventArgs args)
+        {
+            base.OnPropertyChanged(args);
+            if (args.PropertyName == nameof(KioskIsOffline))
+                RaisePropertyChanged(nameof(IsOffline));
+        }
 
         public bool IsImpersonating
         {
@@ -65,10 +76,15 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.ViewModels
 
             var contentRegion = RegionManager.Regions[regionName];
 
-            // An empty region gets the requested view registered, and Prism creates and shows it.
+            // An empty region shows the view it already holds; one that holds none gets the view
+            // registered, and Prism creates and shows it.
             if (!contentRegion.ActiveViews.Any())
             {
-                RegionManager.RegisterViewWithRegion(regionName, viewToActivate);
+                var heldView = contentRegion.Views.FirstOrDefault(v => v.GetType() == viewToActivate);
+                if (heldView != null)
+                    contentRegion.Activate(heldView);
+                else
+                    RegionManager.RegisterViewWithRegion(regionName, viewToActivate);
                 return;
             }
             

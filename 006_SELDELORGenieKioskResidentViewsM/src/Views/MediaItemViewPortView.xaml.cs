@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using Unosquare.FFME.Common;
-using PlaybackState = System.Windows.Media.Animation.PlaybackState;
 
 namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.Views
 {

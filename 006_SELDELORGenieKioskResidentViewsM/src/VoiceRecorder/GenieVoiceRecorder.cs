@@ -32,7 +32,7 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.VoiceRecorder
       private int _minRecordingSeconds;
       private string _tempFileFolder;
       [DllImport("winmm.dll")]
-      private static extern long mciSendString(string command, StringBuilder retString, int returnLength, IntPtr callback);
+      private static extern int mciSendString(string command, StringBuilder retString, int returnLength, IntPtr callback);
 
       public event EventHandler WarningEvent;
       public event EventHandler ExceededEvent;
@@ -136,8 +136,12 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.VoiceRecorder
          //Stop
          //Save to file
          //Close
+         // The device is closed on every failure too, so the next session can open it again.
          if (RecordingStatus() != "recording")
+         {
+            mciSendString("close genievoice wait", _sb, 0, IntPtr.Zero);
             return null;
+         }
 
          var r = mciSendString("stop genievoice wait", _sb, 0, IntPtr.Zero);
          if (r == 0)
@@ -164,6 +168,7 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.VoiceRecorder
          }
 
          // A failure of stop, save or close returns null.
+         mciSendString("close genievoice wait", _sb, 0, IntPtr.Zero);
          return null;
       }
 

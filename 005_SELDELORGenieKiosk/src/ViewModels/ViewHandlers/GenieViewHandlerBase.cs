@@ -4,6 +4,7 @@ using System.Windows;
 using SELDELOR.Genie.Kiosk.Shared;
 using SELDELOR.Genie.Shared.Models;
 using Prism.Ioc;
+using Prism.Mvvm;
 using Prism.Regions;
 
 namespace SELDELOR.Genie.Kiosk.ViewModels.ViewHandlers
@@ -32,15 +33,14 @@ namespace SELDELOR.Genie.Kiosk.ViewModels.ViewHandlers
         public abstract void HandleView();
 
         /// <summary>
-        /// Shows the view in the region and brings it up to date with the new state. A region that
-        /// does not exist yet (its host view is navigated to next) gets the view when it is
-        /// created.
+        /// Shows the view in the region and brings it up to date with the new state. The region is
+        /// in a view that holds it, which must be shown first; looking the region up registers it
+        /// once that view is in the window.
         /// </summary>
         protected void ActivateView(string regionName, Type view)
         {
             if (!RegionManager.Regions.ContainsRegionWithName(regionName))
             {
-                RegionManager.RegisterViewWithRegion(regionName, view);
                 return;
             }
 
@@ -49,6 +49,12 @@ namespace SELDELOR.Genie.Kiosk.ViewModels.ViewHandlers
             if (existingView == null)
             {
                 existingView = Container.Resolve(view);
+                // A view added this way gets its view model as a navigated view does.
+                if (existingView is FrameworkElement { DataContext: null } element)
+                {
+                    ViewModelLocator.SetAutoWireViewModel(element, true);
+                }
+
                 region.Add(existingView);
             }
 

@@ -14,13 +14,13 @@ namespace SELDELOR.Genie.Kiosk.ViewModels.ViewHandlers
         }
 
         /// <summary>
-        /// The inner view is activated first, and then the outer manager view is navigated to in
-        /// the main region.
+        /// The outer manager view is navigated to in the main region first, so that its region is
+        /// there when the inner view is activated in it.
         /// </summary>
         private void SetManagerView(Type view)
         {
-            ActivateView("ManagerMainContentRegion", view);
             RegionManager.RequestNavigate("MainWindowContentRegion", @"ManagerMainView");
+            ActivateView("ManagerMainContentRegion", view);
         }
 
         public override void HandleView()

@@ -18,7 +18,9 @@ namespace SELDELOR.Genie.Shared.Models
         GenieInfoMedia = GenieInfoManualMediaItemState,
         WelcomeState,
         StaticTextMessageWithHeaderWithReset = WelcomeState,
+        StaticText = WelcomeState,
         NewMessagesState,
+        IncomingMessage = NewMessagesState,
         UserMessageState,
         ResidentMessageViewer = UserMessageState,
         UserMessage = UserMessageState,
@@ -49,7 +51,6 @@ namespace SELDELOR.Genie.Shared.Models
         GenieInfo = GenieInfoState,
         StartupState,
         Shutdown,
-        IncomingMessage,
         IncomingVideoCall,
         MemoryAlbumsViewer,
         ShowingGenieInfoMemoryAlbum,
@@ -58,7 +59,6 @@ namespace SELDELOR.Genie.Shared.Models
         MemoryAlbumTransferViewer,
         Active,
         Dormant,
-        StaticText,
         Sleep,
         ResidentMessageList,
         ResidentMessageInbox,
@@ -205,6 +205,14 @@ namespace SELDELOR.Genie.Shared.Models
         Unseen = None,
         Read,
         Viewed
+    }
+
+    /// <summary>
+    /// Panel buttons as the display compares them with the last pressed button's action id.
+    /// </summary>
+    public enum ResidentButtonIndexValue
+    {
+        PanelOn = ButtonActionType.MemoryAlbums
     }
 
     public enum StaticTextType
