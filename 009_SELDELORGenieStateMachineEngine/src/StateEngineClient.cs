@@ -105,6 +105,7 @@ namespace SELDELOR.Genie.StateMachineEngine
             // action starts a fresh one.
             DestroyGenieInfoModeTimer();
             // While in 'Genie Info' view, if an inactivity timer expires then we should go back to the Ambient State
+            if (CurrentDisplayState.Kiosk.Mode != KioskModeType.GenieInfoDisplay) return;
             ChangeStateToAmbientMode();
             SendCurrentDisplayStateMessage();
         }
@@ -300,7 +301,7 @@ namespace SELDELOR.Genie.StateMachineEngine
                     MessageTypeId = 2, // voice
                     Subject = "ResidentVM",
                     Description =
-                        $"{CurrentDisplayState.Kiosk.Name}>{CurrentDisplayState.Resident.DearName}>{user?.NickName} ({DateTime.Now:MMM d, yyyy h:mm a})",
+                        $"{CurrentDisplayState.Kiosk.Name}>{CurrentDisplayState.Resident.DearName}>{user?.NickName} ({DateTime.Now:MMM d, yyyy h:mm tt})",
                     DeviceInfo = CurrentDisplayState.Kiosk.MachineName,
 
                     FilePath = mp3FileName,
@@ -739,10 +740,13 @@ namespace SELDELOR.Genie.StateMachineEngine
                     Engine.ProcessInternalEngineAction(InternalEngineActionType.SetMediaPlayState, displayMediaStatusMessage);
                     SendCurrentDisplayStateMessage("ProcessMediaStatusChange: SetMediaPlayState");
                     break;
-                // A pause, the end of a video and its elapsed-time updates change the engine state
-                // without a display update.
-                case MediaStatusType.Paused:
+                // The end of a video sets what the display shows next (a replay prompt, the next
+                // item), so the state is sent; a pause and elapsed-time updates send nothing.
                 case MediaStatusType.VideoEnded:
+                    Engine.ProcessInternalEngineAction(InternalEngineActionType.SetMediaPlayState, displayMediaStatusMessage);
+                    SendCurrentDisplayStateMessage("ProcessMediaStatusChange: VideoEnded");
+                    break;
+                case MediaStatusType.Paused:
                     Engine.ProcessInternalEngineAction(InternalEngineActionType.SetMediaPlayState, displayMediaStatusMessage);
                     break;
                 case MediaStatusType.VideoElapsed:

@@ -25,7 +25,6 @@ namespace SELDELOR.Genie.Tests
             start.EnvironmentVariables["GENIE_MSMQ_ROOT"] = Path.Combine(_root, "msmq");
             start.EnvironmentVariables["GENIE_PANEL_FILE"] = Path.Combine(_root, "panel.txt");
             _service = Process.Start(start);
-            Thread.Sleep(1500);
         }
 
         public void Dispose()
@@ -44,17 +43,21 @@ namespace SELDELOR.Genie.Tests
             var states = Enumerable.Range(0, 32).Select(i => i == 9 || down.Contains(i) ? '1' : '0').ToArray();
             File.WriteAllText(Path.Combine(_root, "panel.tmp"), new string(states));
             File.Copy(Path.Combine(_root, "panel.tmp"), Path.Combine(_root, "panel.txt"), true);
-            Thread.Sleep(400);
         }
 
         private void SendReady(bool isReady)
         {
             File.WriteAllText(Path.Combine(Queue("genie-sms-controller"), $"{DateTime.UtcNow.Ticks}.msg"), $"{{\"IsReady\":{isReady.ToString().ToLowerInvariant()}}}");
-            Thread.Sleep(800);
         }
 
-        private string[] Posted(string queue) =>
-            Directory.GetFiles(Queue(queue), "*.msg").OrderBy(f => Path.GetFileName(f), StringComparer.Ordinal).Select(File.ReadAllText).ToArray();
+        /// <summary>
+        /// The messages posted to the queue, once it holds at least the given number.
+        /// </summary>
+        private string[] Posted(string queue, int atLeast = 0)
+        {
+            KioskFixture.WaitFor(() => Directory.GetFiles(Queue(queue), "*.msg").Length >= atLeast);
+            return Directory.GetFiles(Queue(queue), "*.msg").OrderBy(f => Path.GetFileName(f), StringComparer.Ordinal).Select(File.ReadAllText).ToArray();
+        }
 
         [Fact]
         public void AfterTheReadyMessageTheStartupMessagesArePostedAndAPressIsPostedOnce()
@@ -64,21 +67,25 @@ namespace SELDELOR.Genie.Tests
             Assert.Empty(Posted("genie-controller-buttons"));
 
             SendReady(true);
+            Assert.Equal(new[] { "{\"Value\":0,\"State\":false,\"IsManager\":false}" }, Posted("genie-controller-keycard", 1));
             Assert.Equal(new[] { "{\"ButtonId\":9,\"State\":true,\"IsPhone\":true}" }, Posted("genie-controller-buttons"));
-            Assert.Equal(new[] { "{\"Value\":0,\"State\":false,\"IsManager\":false}" }, Posted("genie-controller-keycard"));
 
             Panel(3);
+            Assert.Equal("{\"ButtonId\":3,\"State\":true,\"IsPhone\":false}", Posted("genie-controller-buttons", 2).Last());
             Panel();
-            Assert.Equal("{\"ButtonId\":3,\"State\":true,\"IsPhone\":false}", Posted("genie-controller-buttons").Last());
-            Assert.Equal(2, Posted("genie-controller-buttons").Length);
+            Panel(4);
+            Assert.Equal(new[] { 9, 3, 4 }, Posted("genie-controller-buttons", 3).Select(m => m.Split(':', ',')[1]).Select(int.Parse));
         }
 
         [Fact]
         public void TwoButtonsPressedInOnePollPostNothing()
         {
             SendReady(true);
-            Panel(1, 2);
+            Posted("genie-controller-keycard", 1);
+            // A card goes in in the same poll, so its message shows that the poll has been made.
+            Panel(0, 1, 2, 29);
 
+            Assert.Equal(2, Posted("genie-controller-keycard", 2).Length);
             Assert.Single(Posted("genie-controller-buttons"));
         }
 
@@ -86,18 +93,23 @@ namespace SELDELOR.Genie.Tests
         public void AnInsertedCardPostsItsCodeWithTheManagerFlag()
         {
             SendReady(true);
+            Posted("genie-controller-keycard", 1);
             // Card code 5 on buttons 14-29 (most significant first), card in (0), manager (13).
             Panel(0, 13, 27, 29);
 
-            Assert.Equal("{\"Value\":5,\"State\":true,\"IsManager\":true}", Posted("genie-controller-keycard").Last());
+            Assert.Equal("{\"Value\":5,\"State\":true,\"IsManager\":true}", Posted("genie-controller-keycard", 2).Last());
         }
 
         [Fact]
         public void ANotReadyMessageStopsPolling()
         {
             SendReady(true);
+            Posted("genie-controller-keycard", 1);
             SendReady(false);
+            KioskFixture.WaitFor(() => Directory.GetFiles(Queue("genie-sms-controller"), "*.msg").Length == 0);
             Panel(4);
+            // A few polls' time, in which a press would be posted.
+            Thread.Sleep(500);
 
             Assert.Single(Posted("genie-controller-buttons"));
             Assert.Single(Posted("genie-controller-keycard"));

@@ -147,6 +147,16 @@ namespace SELDELOR.Genie.Tests
             Assert.Equal(DisplayStateType.UserMessageState, State.State);
             Assert.Equal(12, State.Resident.MessageViewer.SelectedMessageId);
 
+            // The voice message: Next pauses it while it plays, and its end brings the replay prompt.
+            _kiosk.MediaStatus(MediaStatusType.Started);
+            KioskFixture.WaitFor(() => _kiosk.LastDisplayState().Resident.MessageViewer.SelectedMessageMediaStatus == MediaStatusType.Playing);
+            _kiosk.Button(ButtonCommands.CheckOut);
+            Assert.Equal(MediaStatusType.Paused, _kiosk.LastDisplayState().Resident.MessageViewer.SelectedMessageMediaStatus);
+
+            _kiosk.MediaStatus(MediaStatusType.Ended);
+            KioskFixture.WaitFor(() => _kiosk.LastDisplayState().Resident.MessageViewer.AskToReplayMedia);
+            Assert.True(_kiosk.LastDisplayState().Resident.MessageViewer.AskToReplayMedia);
+
             _kiosk.Button(ButtonCommands.PhoneBook);
             _kiosk.Button(ButtonCommands.CheckOut);
             _kiosk.Button(ButtonCommands.CheckOut);
@@ -222,6 +232,24 @@ namespace SELDELOR.Genie.Tests
             Assert.DoesNotContain(timers, t => t != null && t.Enabled);
         }
 
+        [Fact]
+        public void AnInfoTimerLeftArmedByACardPulledInTheInfoViewDoesNotEndTheNextSession()
+        {
+            _kiosk.Button(ButtonCommands.Info);
+            var timer = InfoTimer();
+            _kiosk.KeyIn(12);
+            _kiosk.KeyOut(12);
+            _kiosk.KeyIn(12);
+            Assert.Equal(KioskModeType.Resident, State.Kiosk.Mode);
+
+            // The info timeout, shortened, runs out during the session.
+            if (timer.Enabled) timer.Interval = 50;
+            System.Threading.Thread.Sleep(500);
+
+            Assert.Equal(KioskModeType.Resident, State.Kiosk.Mode);
+            Assert.Equal(DisplayStateType.WelcomeState, _kiosk.LastDisplayState().State);
+        }
+
         private System.Timers.Timer InfoTimer() =>
             (System.Timers.Timer)typeof(StateEngineClient).GetField("_genieInfoModeTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_kiosk.Sms.StateEngineClient);
 
@@ -236,8 +264,8 @@ namespace SELDELOR.Genie.Tests
             Assert.Equal(MediaStatusType.Paused, State.Kiosk.GeniePromotionalMedia[0].MediaPlayerStatus);
 
             _kiosk.MediaStatus(MediaStatusType.Ended);
-            KioskFixture.WaitFor(() => State.State == DisplayStateType.GenieInfoState);
-            Assert.Equal(DisplayStateType.GenieInfoState, State.State);
+            KioskFixture.WaitFor(() => _kiosk.LastDisplayState().State == DisplayStateType.GenieInfoState);
+            Assert.Equal(DisplayStateType.GenieInfoState, _kiosk.LastDisplayState().State);
         }
 
         [Fact]

@@ -187,7 +187,7 @@ namespace SELDELOR.Genie.Kiosk.ViewModels
                     }
                 });
             }
-            // Reports the blob Uri as the payload here, whereas the other status messages report
+            // Reports the blob Uri as the payload, as the end of the media does; a pause reports
             // this view model.
             SendSmsMediaStatusMessage(MediaStatusType.Playing, BlobUri);
             RaisePropertyChanged(nameof(IsVideoBlob));
@@ -265,13 +265,14 @@ namespace SELDELOR.Genie.Kiosk.ViewModels
                 return;
             }
 
-            // The player follows the status of the blob selected in this state. Playing resumes a
-            // paused player only: the state that reports its own play comes back here too.
+            // The player follows the status of the blob selected in this state. None plays only a
+            // blob other than the one open, and Playing resumes a paused player only: the state
+            // that reports its own play comes back here too.
             if (_isUserControlLoaded)
             {
                 switch (Blob.MediaPlayerStatus)
                 {
-                    case MediaStatusType.None: Play(); break;
+                    case MediaStatusType.None: if (BlobUri?.LocalPath != BlobUrlHelper.GetLocalPath(Blob.ContainerName, Blob.BlobName)) { Play(); } break;
                     case MediaStatusType.Playing: if (!IsPlayingVideo) { IsPlayingVideo = true; PlayCommand.Execute(); } break;
                     case MediaStatusType.Paused: Pause(); break;
                     case MediaStatusType.Stopped: Stop(); break;

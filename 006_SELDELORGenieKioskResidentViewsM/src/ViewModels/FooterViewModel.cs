@@ -35,9 +35,9 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.ViewModels
         }
         private void ChooseFooter()
         {
-            // An inserted key card takes priority over every display state, so the state switch is
-            // never reached while a card is in the slot.
-            if (DisplayState.KeySlotStatus == KeySlotStatusType.Inserted)
+            // Without a key card in the slot the default footer is shown; the state switch
+            // chooses it during a session.
+            if (DisplayState.KeySlotStatus != KeySlotStatusType.Inserted)
             { 
                 FooterViewContent = (int)FooterViewModelTypes.FooterView0;
                 return;

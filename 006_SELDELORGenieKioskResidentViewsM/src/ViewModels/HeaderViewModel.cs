@@ -31,8 +31,9 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.ViewModels
             // Resets to HeaderView0 first so that early returns and the Dormant case always leave
             // a defined value. This differs from the footer, which keeps its old value.
             HeaderViewContent = (int)HeaderViewModelTypes.HeaderView0;
-            // A key card in the slot overrides every display state.
-            if (DisplayState.KeySlotStatus == KeySlotStatusType.Inserted)
+            // Without a key card in the slot the default header is shown; the state switch
+            // chooses it during a session.
+            if (DisplayState.KeySlotStatus != KeySlotStatusType.Inserted)
             {
                 HeaderViewContent = (int)HeaderViewModelTypes.HeaderView2;
                 return;

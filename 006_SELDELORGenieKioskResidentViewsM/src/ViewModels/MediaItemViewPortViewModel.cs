@@ -152,6 +152,8 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.ViewModels
 
         private void StartCountdownTimer(Uri mediaUri)
         {
+            // A countdown still running from an earlier activation is stopped, so only one plays.
+            DestroyCountdownTimer();
             CreateCountdownTimer();
             // The counter is set before the media is opened and the timer started, so the
             // countdown shows its full length from the first frame, for example 3, 2, 1 and then
@@ -554,12 +556,13 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.ViewModels
                     switch (DisplayState.Resident.MessageViewer.SelectedMessageMediaStatus)
                     {
                         // Coming back to paused or started media, the matching command is re-run
-                        // instead of resetting, so the item keeps its state.
+                        // instead of resetting, so the item keeps its state; media that already
+                        // plays is left playing, since the service answers Started with a state.
                         case MediaStatusType.Paused:
                             PauseCommand.Execute();
                             break;
                         case MediaStatusType.Started:
-                            PlayCommand.Execute();
+                            if (!IsMediaPlaying) { PlayCommand.Execute(); }
                             break;
                         case MediaStatusType.NotSeen:
                             Initialize();
@@ -598,16 +601,22 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.ViewModels
                     break;
                 case DisplayStateType.ResidentMemoryAlbumList:
                 case DisplayStateType.ResidentMemoryAlbumMedia:
+                case DisplayStateType.TextState:
                     // With no selected album or item the status is null and the default branch
                     // resets and plays.
-                    switch (DisplayState.Resident.MemoryAlbumCollection.MemoryAlbums.FirstOrDefault(a => a.IsSelected)
-                        ?.AlbumMediaItems.FirstOrDefault(a => a.IsSelected)?.MediaPlayerStatus)
+                    var album = DisplayState.Resident.MemoryAlbumCollection.MemoryAlbums.FirstOrDefault(a => a.IsSelected);
+                    switch (album?.AlbumMediaItems.FirstOrDefault(a => a.IsSelected)?.MediaPlayerStatus)
                     {
                         case MediaStatusType.Paused:
                             PauseCommand.Execute();
                             break;
                         case MediaStatusType.Started:
-                            PlayCommand.Execute();
+                            if (!IsMediaPlaying) { PlayCommand.Execute(); }
+                            break;
+                        // An ended item of a slide show moves the slide show on; other ended items
+                        // show the replay prompt through the default branch.
+                        case MediaStatusType.Ended when album.IsSlideShow:
+                            SendSmsMediaStatusMessage(MediaStatusType.SlideShowTimerStart, "video/audio ended, go to next memory album item");
                             break;
                         case MediaStatusType.NotSeen:
                             Initialize();

@@ -176,7 +176,7 @@ namespace SELDELOR.Genie.StateMachineEngine.StateChangeHandlers
         }
 
         /// <summary>
-        /// Advances the media state of the selected audio or video message: Ready and Playing
+        /// Advances the media state of the selected audio or video message: Paused and Playing
         /// toggle, Complete clears the replay prompt and status to None. It returns false for other
         /// content types, for a missing message, or for a status of None.
         /// </summary>
@@ -197,17 +197,17 @@ namespace SELDELOR.Genie.StateMachineEngine.StateChangeHandlers
             {
                 switch (CurrentState.Resident.MessageViewer.SelectedMessageMediaStatus)
                 {
-                    // Complete goes to None rather than Ready, so a second press while still on
+                    // Complete goes to None rather than Paused, so a second press while still on
                     // None is ignored by the default branch.
                     case MediaStatusType.Complete:
                         // Set the message state to clear the user prompt?
                         ClearPlayState();
                         break;
-                    case MediaStatusType.Ready:
+                    case MediaStatusType.Paused:
                         CurrentState.Resident.MessageViewer.SelectedMessageMediaStatus = MediaStatusType.Playing;
                         break;
                     case MediaStatusType.Playing:
-                        CurrentState.Resident.MessageViewer.SelectedMessageMediaStatus = MediaStatusType.Ready;
+                        CurrentState.Resident.MessageViewer.SelectedMessageMediaStatus = MediaStatusType.Paused;
                         break;
                     default:
                         // Ignore all other states.
@@ -386,8 +386,8 @@ namespace SELDELOR.Genie.StateMachineEngine.StateChangeHandlers
                             // Here the press only resumes playback and does not set the call
                             // target; UserId is set on a later press once the status is Playing or
                             // Complete.
-                            case MediaStatusType.Ready:
-                                // When a message is ready to play, return the state back to
+                            case MediaStatusType.Paused:
+                                // When a message is paused, return the state back to
                                 // playing so clicking on the call button will keep playing
                                 // the message media...
                                 CurrentState.Resident.MessageViewer.SelectedMessageMediaStatus = MediaStatusType.Playing;

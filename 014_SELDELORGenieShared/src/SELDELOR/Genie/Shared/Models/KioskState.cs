@@ -22,7 +22,7 @@ namespace SELDELOR.Genie.Shared.Models
         public bool IsRebooting { get; set; }
         public bool IsActivating { get; set; }
         public bool IsImpersonating { get; set; }
-        public KioskContactState Contact { get; set; }
+        public KioskContactState Contact { get; set; } = new KioskContactState();
         public List<KioskButtonActionState> ButtonActions { get; set; } = new List<KioskButtonActionState>();
         public List<KioskResidentProfileState> ResidentProfiles { get; set; } = new List<KioskResidentProfileState>();
         public List<GenieInfoMediaBlobState> GenieManualMedia { get; set; } = new List<GenieInfoMediaBlobState>();
