@@ -171,7 +171,10 @@ namespace SELDELOR.Genie.ControllerService
                 }
                 
                 Logger.Trace("Send startup values from the raw game controller so the application can initialize itself.");
-                InitCurrentReading();
+                lock (_lock)
+                {
+                    InitCurrentReading();
+                }
 
                 //for handset (special hadnling for this event which is not exactly true/false - see PollingElapsed()
                 _messageQueueButton.Send(CreateMessageBodyFromButton(_buttonIndexPhoneState, _phoneState,true));
@@ -219,7 +222,8 @@ namespace SELDELOR.Genie.ControllerService
             try
             {
                 // The timer is stopped so elapsed events do not overlap. The finally block
-                // restarts it on every path, including the early return for no change.
+                // restarts it on every path, including the early return for no change, while the
+                // display is ready and the panel is connected.
                 _polling.Stop();
 
                 lock (_lock)
@@ -350,7 +354,10 @@ namespace SELDELOR.Genie.ControllerService
             }
             finally
             {
-                _polling.Start();
+                lock (_lock)
+                {
+                    if (_isDisplayReady && _controller != null) _polling.Start();
+                }
             }
         }
         //it is an event and it can throw an exception
@@ -386,13 +393,13 @@ namespace SELDELOR.Genie.ControllerService
                 lock (_lock)
                 {//only one can handle this event
                     Logger.Debug("Controller Display Name (from event arg) is " + e.DisplayName + ")");
-                    if (_controller.DisplayName == ControllerName)
+                    // Only the removal of the stored panel stops polling; other devices are ignored.
+                    if (e == _controller)
                     {
                         _controller = null;
                         Logger.Info("Raw game controller removed. Name=HID-compliant game controller");
+                        _polling?.Stop();
                     }
-                    // Polling stops on every removal, whichever device was removed.
-                    _polling?.Stop();
                 }
             }
             catch (Exception ex)

@@ -153,8 +153,8 @@ public partial class ControlPanel : Form
 
     private void RestartTheDisplayProcess()
     {
-        // Restarts only a display that is already running, reusing its exe path; null or empty
-        // means nothing is started.
+        // Restarts a display that is already running, reusing its exe path; null or empty means
+        // none is running, and the debug or release build is started.
         var path = PathToTheRunningDisplayProcess();
         if (!string.IsNullOrEmpty(path))
         {
@@ -165,6 +165,17 @@ public partial class ControlPanel : Form
 
             Logger.Debug("Simulator is starting the display program.");
             StartTheDisplayProcess(path);
+        }
+        else
+        {
+            try
+            {
+                StartTheDisplayProcess();
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex);
+            }
         }
     }
 
@@ -256,7 +267,7 @@ public partial class ControlPanel : Form
     {
         try
         {
-            var controller = GetTheStateMachineService();
+            using var controller = GetTheStateMachineService();
             // Starts the service only from Stopped; any other status, such as a pending stop,
             // leaves it as is.
             if (controller.Status == ServiceControllerStatus.Stopped)
@@ -275,7 +286,7 @@ public partial class ControlPanel : Form
         Logger.Debug("Simulator is going to stop the State Machine Service (if it is running).");
         try
         {
-            var controller = GetTheStateMachineService();
+            using var controller = GetTheStateMachineService();
 
             if (controller.Status == ServiceControllerStatus.Running)
             {
@@ -299,7 +310,7 @@ public partial class ControlPanel : Form
 
     private void ControlPanel_Shown(object? sender, EventArgs e)
     {
-        // Showing the form relaunches a running display once at startup.
+        // Showing the form launches the display, or relaunches a running one, once at startup.
         btnLaunch_Click(sender, e);
     }
 
