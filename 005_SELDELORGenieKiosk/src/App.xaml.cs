@@ -175,7 +175,7 @@ namespace SELDELOR.Genie.Kiosk
             Logger.Info("Checking Genie's internal operating environment.");
 
             Logger.Info("Services...");
-            ServiceController serviceController = new ServiceController("StateMachineService");
+            using ServiceController serviceController = new ServiceController("StateMachineService");
             try
             {
                 // A stopped service is only logged and startup continues; only a missing service,
@@ -328,11 +328,16 @@ namespace SELDELOR.Genie.Kiosk
                 var updateFolder = Path.Combine(updateInstallerFolder, "Updates");
                 if (!Directory.Exists(updateFolder)) return;
                 
-                // Only top-level files are copied; the whole Updates folder is then deleted.
+                // Only top-level files are copied; the whole Updates folder is then deleted. A failed
+                // copy keeps the folder, so the update is applied again at the next start.
                 var fileList = Directory.GetFiles(updateFolder);
                 foreach (var file in fileList)
                 {
-                    CopyFile(file, updateInstallerFolder);
+                    if (!CopyFile(file, updateInstallerFolder))
+                    {
+                        Logger.Error("Updates were not applied to the update installer assembly; the Updates folder is kept.");
+                        return;
+                    }
                 }
                 Logger.Info("Updates were successfully applied by the update installer assembly.");
                 Directory.Delete(updateFolder, true);
@@ -343,7 +348,7 @@ namespace SELDELOR.Genie.Kiosk
             }
         }
 
-        private static void CopyFile(string sourceFile, string destDirectory)
+        private static bool CopyFile(string sourceFile, string destDirectory)
         {
             try
             {
@@ -358,13 +363,16 @@ namespace SELDELOR.Genie.Kiosk
                 using (var cmd = Process.Start(info))
                 {
                     // Waiting for exit ensures each copy finishes before the Updates folder is
-                    // deleted. Process.Start can return null, hence the null check.
+                    // deleted. Process.Start can return null, hence the null check. A copy counts
+                    // only when PowerShell exits with 0.
                     cmd?.WaitForExit();
+                    return cmd?.ExitCode == 0;
                 }
             }
             catch (Exception e)
             {
                 Logger.Error(e, "File copy operation failed.");
+                return false;
             }
         }
 

@@ -370,8 +370,8 @@ namespace SELDELOR.Genie.Kiosk.ViewModels
             AmbientMediaBlob mediaItem = null;
             if (PlaylistCount > 0)
             {
-                // Activated sets the index to PlaylistCount, so the first increment wraps to 0 and
-                // the scan begins at the first item.
+                // Activated sets the index to the last item, so the first increment wraps to 0, the
+                // scan begins at the first item and ends after one lap.
                 var startIndex = _manifestPlaylistItemIndex;
                 var i = startIndex;
                 bool isValidMedia;
@@ -518,9 +518,8 @@ namespace SELDELOR.Genie.Kiosk.ViewModels
             IsEmptyPlaylist = _playlistModel?.StandardCount + _playlistModel?.AnnouncementCount -
                               _playlistModel?.MissingCount + _playlistModel?.DefaultCount <= 0;
 
-            // Both indexes are reset to their counts, so the next pick wraps to the start of each
-            // list.
-            _manifestPlaylistItemIndex = PlaylistCount;
+            // Both indexes are reset, so the next pick wraps to the start of each list.
+            _manifestPlaylistItemIndex = PlaylistCount - 1;
             _defaultPlaylistIndex = DisplayState.Kiosk.DefaultAmbientMedia.Count;
             // The expression texts are loaded only once, and XMemoryAlbumNoKey, set last, marks
             // that they are in place.

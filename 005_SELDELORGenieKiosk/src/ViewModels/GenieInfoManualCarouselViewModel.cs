@@ -164,20 +164,17 @@ namespace SELDELOR.Genie.Kiosk.ViewModels
             InfoManualsDataSource = new ObservableCollection<GenieInfoManual>();
             InfoManualsDataSource.AddRange(DisplayState.Kiosk.GenieManualMedia.ToList().Select(im => new GenieInfoManual
                 { Id = im.Id, ContentType = im.ContentType, ContentBlobUrl = im.BlobName, CoverBlobUrl = BlobUrlHelper.ManualCoverUrl(im.BlobName), IsSelected = im.IsSelected }).ToList());
+            RaisePropertyChanged(nameof(HasManuals));
+            RaisePropertyChanged(nameof(NoManuals));
 
             var sm = InfoManualsDataSource.FirstOrDefault(m => m.IsSelected);
 
-            // With no selected manual the method returns before HasManuals and NoManuals are
-            // refreshed.
             if (sm == null) { return; }
             // When the carousel is live, it rotates until the selected manual is in front; if the
             // carousel never updates SelectedInfoManual, or the Id is missing, this loop never
             // ends. Before the control loads, the manual is simply assigned.
             if (SelectedInfoManual != null && _isUserControlLoaded) { while (SelectedInfoManual.Id != sm.Id) { RotateCommand.Execute(); } }
             else { SelectedInfoManual = sm; }
-
-            RaisePropertyChanged(nameof(HasManuals));
-            RaisePropertyChanged(nameof(NoManuals));
         }
 
         public void ReActivate()

@@ -83,7 +83,7 @@ namespace SELDELOR.Genie.Kiosk.ViewModels
         public bool IsPlayingVideo
         {
             get => _isPlayingVideo;
-            set => SetProperty(ref _isPlayingVideo, value);
+            set => SetProperty(ref _isPlayingVideo, value, () => RaisePropertyChanged(nameof(ShowVideoProgress)));
         }
 
         private GenieInfoMediaBlobState Blob { get; set; }
@@ -104,7 +104,8 @@ namespace SELDELOR.Genie.Kiosk.ViewModels
 
         /// <summary>
         /// The view passes its media service in when the control loads; only the first load starts
-        /// playback, later loads just replace the service reference.
+        /// playback, of a selected video with no replay prompt, later loads just replace the
+        /// service reference.
         /// </summary>
         public DelegateCommand<IGenieInfoManualMediaService> UserControlOnLoadedCommand => _userControlOnLoadedCommand ??
                                                                                            (_userControlOnLoadedCommand =
@@ -112,7 +113,7 @@ namespace SELDELOR.Genie.Kiosk.ViewModels
                                                                                                    {
                                                                                                        MediaService = ms;
 
-                                                                                                       if (!_isUserControlLoaded)
+                                                                                                       if (!_isUserControlLoaded && IsVideoBlob && !AskToReplayMedia)
                                                                                                        {
                                                                                                            Play();
                                                                                                        }
@@ -156,9 +157,9 @@ namespace SELDELOR.Genie.Kiosk.ViewModels
                                                                                     (_mediaElementOnFailedCommand =
                                                                                         new DelegateCommand<MediaFailedEventArgs>(e =>
                                                                                             {
-                                                                                                // Shown for 3000 ms and closes itself; nothing is
-                                                                                                // reset, so IsMediaOpening stays true after a
-                                                                                                // failure.
+                                                                                                // Shown for 3000 ms and closes itself; the opening
+                                                                                                // indicator is cleared.
+                                                                                                IsMediaOpening = false;
                                                                                                 AutoClosingMessageBox.Show($"GenieInfoManualMediaItemViewModel - Media Failed: {e.ErrorException.GetType()}{Environment.NewLine}{e.ErrorException.Message}",
                                                                                                     "MediaPlayer Error",
                                                                                                     3000, MessageBoxButton.OK, MessageBoxImage.Hand);
