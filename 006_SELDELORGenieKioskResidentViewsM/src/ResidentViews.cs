@@ -52,7 +52,7 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule
             // The name list is embedded in the assembly that defines LanguageCommonViewModel, not
             // in this module, so that type locates it.
             var languageNamesAssembly = Assembly.GetAssembly(typeof(LanguageCommonViewModel));
-            var languageResourceStream =
+            using var languageResourceStream =
                 languageNamesAssembly.GetManifestResourceStream($"SELDELOR.Genie.Kiosk.Shared.Resources.Language.LanguageNames.xml");
             // The stream is null when no embedded resource matches the name exactly, so startup
             // stops here instead of running without language names.

@@ -94,7 +94,11 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.ViewModels
         public bool IsMediaPlaying
         {
             get => _isIsMediaPlaying;
-            set => SetProperty(ref _isIsMediaPlaying, value);
+            set => SetProperty(ref _isIsMediaPlaying, value, () =>
+            {
+                RaisePropertyChanged(nameof(ShowVideoProgress));
+                RaisePropertyChanged(nameof(ShowAudioProgress));
+            });
         }
 
         private bool _askToReplayMedia;

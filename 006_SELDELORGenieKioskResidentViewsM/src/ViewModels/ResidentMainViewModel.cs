@@ -39,9 +39,8 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.ViewModels
         public void Activated()
         {
             var kiosk = DisplayState.Kiosk;
-            // Kiosk is checked for null here, but the next line reads it without a check.
             IsImpersonating = kiosk != null && kiosk.IsImpersonating;
-            RequestHandsetDown = DisplayState.Kiosk.RequestHandsetDown;
+            RequestHandsetDown = kiosk != null && kiosk.RequestHandsetDown;
             // The resident views' texts and flow direction follow the resident's language.
             SetResidentViewLanguage();
         }

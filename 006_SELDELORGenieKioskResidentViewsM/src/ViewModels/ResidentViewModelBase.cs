@@ -94,14 +94,18 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.ViewModels
                 ?.DataContext as IView;
 
             // Names are compared to the view type name, which is why each ViewName must match its
-            // class name. A match reuses the live view through ReActivate.
+            // class name. A match reuses the live view through ReActivate; another view is removed
+            // and the requested one registered in its place.
             if(currentView != null && viewToActivate.Name.Equals(currentView.Name, StringComparison.CurrentCultureIgnoreCase))
             {
                  // just call re-activate
                  currentView.ReActivate();
             }
             else
+            {
                 contentRegion.RemoveAll();
+                RegionManager.RegisterViewWithRegion(regionName, viewToActivate);
+            }
         }
 
         protected static void DeActivateResidentView()
@@ -163,7 +167,7 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.ViewModels
                 var languageResourceNamespace = $"SELDELOR.Genie.Kiosk.Shared.Resources.Language.{"Resident"}.Lang{residentLanguageCode.ToUpper()}.xml";
                 GetLogger().Debug("Language definition resource path:" + languageResourceNamespace);
                 var assembly = Assembly.GetAssembly(typeof(LanguageCommonViewModel));
-                var stream = assembly.GetManifestResourceStream(languageResourceNamespace);
+                using var stream = assembly.GetManifestResourceStream(languageResourceNamespace);
                 if (stream == null)
                 {
                     var errorMsg =

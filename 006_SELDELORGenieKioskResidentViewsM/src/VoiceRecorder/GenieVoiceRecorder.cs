@@ -73,10 +73,14 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.VoiceRecorder
 
       public void NewRecordingSession()
       {
-         // If the open fails, the method returns before the path, timer and counters are reset.
+         // If the open fails, the path is cleared, so StartRecording does nothing, and the method
+         // returns before the timer and counters are reset.
          var r = mciSendString("open new Type waveaudio Alias genievoice", _sb, 0, IntPtr.Zero);
          if (r != 0)
+         {
+            VoiceRecordingWavFile = null;
             return;
+         }
 
          mciSendString(CaptureSettings, null, 0, IntPtr.Zero);
          
@@ -85,8 +89,8 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.VoiceRecorder
          // The one-second interval makes RecordingSeconds a count of elapsed seconds.
          _voiceRecordingTimer = new DispatcherTimer() {Interval = new TimeSpan(0, 0, 1)};
          _voiceRecordingTimer.Tick += OnVoiceRecordingTimerElapsed;
-         // Setting IsEnabled starts ticking here, before StartRecording is called.
-         _voiceRecordingTimer.IsEnabled = true;
+         // The timer starts ticking with the recording, in StartRecording.
+         _voiceRecordingTimer.IsEnabled = false;
          RecordingSeconds = 0;
          _isInWarningTime = false;
          ExceededMaxRecordingTime = false;
@@ -176,6 +180,8 @@ namespace SELDELOR.Genie.Kiosk.ResidentViewsModule.VoiceRecorder
       {
          StopTimer();
          _voiceRecordingTimer = null;
+         // A session still open is closed, so the next one can open the device.
+         mciSendString("close genievoice wait", _sb, 0, IntPtr.Zero);
          // This removes only stale files that match the prefix, not the current recording.
          DeleteAudioTempFiles();
 
