@@ -135,9 +135,9 @@ namespace SELDELOR.Genie.Kiosk.Shared.Resources.Language
                 }
 
             var isRtlNode = languageData.SelectSingleNode(isRTLSearchPath);
-            if (isRtlNode != null) // Could be it's not defined, which is allowed for compatibility with older defns.
-                if (isRtlNode.InnerText != "0")
-                    IsRightToLeft = true;
+            // Could be it's not defined, which is allowed for compatibility with older defns, and
+            // reads as left to right.
+            IsRightToLeft = isRtlNode != null && isRtlNode.InnerText != "0";
             
             var minNode = languageData.SelectSingleNode(minSearchPath);
             if (minNode != null)
