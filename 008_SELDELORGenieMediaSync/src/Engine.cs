@@ -791,8 +791,8 @@ namespace SELDELOR.Genie.MediaSync
                         residentPictureId,
                         "x-large");
 
-                    // Only the medium picture is checked for emptiness before both are written.
-                    if (string.IsNullOrEmpty(pictureBytes))
+                    // Both pictures are checked for emptiness before they are written.
+                    if (string.IsNullOrEmpty(pictureBytes) || string.IsNullOrEmpty(pictureLargeBytes))
                     {
                         continue;
                     }

@@ -115,6 +115,18 @@ namespace SELDELOR.Genie.Tests
         }
 
         [Fact]
+        public void AResidentWithoutALargePictureDoesNotStopTheOthers()
+        {
+            using (var hub = StartHub(d => d["residents"][0]["Pictures"].AsObject().Remove("x-large")))
+            {
+                RunSync(hub);
+
+                Assert.False(File.Exists(Media("assets/resident/1/picture/resident.jpg")));
+                Assert.True(File.Exists(Media("assets/resident/2/picture/large/resident.jpg")));
+            }
+        }
+
+        [Fact]
         public void AnUnknownKioskIsNotInitializedSoNothingIsSynced()
         {
             using (var hub = StartHub())
