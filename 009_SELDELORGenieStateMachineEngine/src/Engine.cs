@@ -330,6 +330,7 @@ namespace SELDELOR.Genie.StateMachineEngine
             state switch
             {
                 DisplayStateType.NoState => new NoStateHandler(),
+                DisplayStateType.StartupState => new NoStateHandler(),
                 DisplayStateType.AmbientState => new AmbientHandler(_apiRequest),
                 DisplayStateType.PromotionalState => new PromotionalHandler(_apiRequest),
                 DisplayStateType.GenieInfoManualsState => new GenieInfoManualsHandler(_apiRequest),

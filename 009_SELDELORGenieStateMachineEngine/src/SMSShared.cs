@@ -162,8 +162,8 @@ namespace SELDELOR.Genie.StateMachineEngine
         {
             get
             {
-                // Returns null when creation fails, so callers that dereference the result right
-                // away throw instead.
+                // Returns null when creation fails, which is logged here; the queue callbacks then
+                // pass the message over.
                 if (this.StateEngineClientExists) return _stateMachineEngineClient;
                 try
                 {
@@ -243,11 +243,11 @@ namespace SELDELOR.Genie.StateMachineEngine
 
             if (km.State)
             {
-                StateEngineClient.KeyInserted(km.Value, km.IsManager);
+                StateEngineClient?.KeyInserted(km.Value, km.IsManager);
             }
             else
             {
-                StateEngineClient.KeyRemoved(km.Value, km.IsManager);
+                StateEngineClient?.KeyRemoved(km.Value, km.IsManager);
             }
         }
 
@@ -270,11 +270,11 @@ namespace SELDELOR.Genie.StateMachineEngine
                 // For the phone, true means on hook. The host keeps its copy so it can seed a
                 // rebuilt client.
                 _handsetStatus = bm.State ? HandsetStatusType.ON_HOOK : HandsetStatusType.OFF_HOOK;
-                StateEngineClient.ProcessHandsetStateChange(_handsetStatus);
+                StateEngineClient?.ProcessHandsetStateChange(_handsetStatus);
             }
             else // any other button state (on/off)
             {
-                StateEngineClient.ProcessButtonAction(bm.ButtonId, bm.State);
+                StateEngineClient?.ProcessButtonAction(bm.ButtonId, bm.State);
             }
         }
 
@@ -395,7 +395,7 @@ namespace SELDELOR.Genie.StateMachineEngine
             Logger.Trace("DisplaySmsMediaStatusReceived()");
             var message = JsonSerializer.Deserialize<DisplayMediaStatusMessage>(e.MessageBody, new JsonSerializerOptions { PropertyNameCaseInsensitive = false, IncludeFields = true });
             if (message == null) return;
-            StateEngineClient.ProcessMediaStatusChange(message);
+            StateEngineClient?.ProcessMediaStatusChange(message);
         }
 
         private void BootstrapEventHandler(object sender, EventArgs e)

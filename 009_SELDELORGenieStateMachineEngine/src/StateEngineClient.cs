@@ -127,12 +127,12 @@ namespace SELDELOR.Genie.StateMachineEngine
         {
             get
             {
-                // Zero means "not read yet", so the setting is read once. A configured 0 or a
-                // failed parse falls back to 5.
+                // Zero means "not read yet", so the setting is read once. A configured 0 or less
+                // or a failed parse falls back to 5.
                 if (_genieInfoTimeoutMinutes == 0)
                 {
                     if (!int.TryParse(ConfigurationManager.AppSettings["GenieInfoTimeoutMinutes"],
-                        out _genieInfoTimeoutMinutes))
+                        out _genieInfoTimeoutMinutes) || _genieInfoTimeoutMinutes <= 0)
                     {
                         _genieInfoTimeoutMinutes = 5; // Default if not set.
                     }
@@ -153,8 +153,8 @@ namespace SELDELOR.Genie.StateMachineEngine
             get
             {
                 // As with GenieInfoTimeoutMinutes, a stored value of 0 triggers a re-read, and an
-                // unparsable setting gives 5.
-                if (_residentSessionIdleMinutes == 0 && !int.TryParse(ConfigurationManager.AppSettings["ResidentSessionIdleMinutes"], out _residentSessionIdleMinutes))
+                // unparsable setting or one of 0 or less gives 5.
+                if (_residentSessionIdleMinutes == 0 && (!int.TryParse(ConfigurationManager.AppSettings["ResidentSessionIdleMinutes"], out _residentSessionIdleMinutes) || _residentSessionIdleMinutes <= 0))
                 {   
                         _residentSessionIdleMinutes = 5; // Default if not set.
                 }
@@ -269,13 +269,14 @@ namespace SELDELOR.Genie.StateMachineEngine
         }
         /// <summary>
         /// This runs on a BackgroundWorker thread and reads CurrentDisplayState while the UI thread
-        /// may change it. The resident is taken from whoever is current when each line runs.
+        /// may change it. The resident is the one current when the work starts.
         /// </summary>
         private void Worker_DoWork(object sender, DoWorkEventArgs e)
         {
             var wavFilePath = e.Argument.ToString();
+            var resident = CurrentDisplayState.Resident;
             // Without a resident, nobody owns the recording, so the WAV file is left on disk.
-            if (CurrentDisplayState.Resident == null)
+            if (resident == null)
             {
                 Logger.Error("Resident is not defined.\nDo not know who is sending the file:" + wavFilePath + "\nIt will be orphaned and never get deleted.");
                 return;
@@ -288,20 +289,20 @@ namespace SELDELOR.Genie.StateMachineEngine
                 ConvertWavToMp3(wavFilePath, mp3FileName);
                 if (!File.Exists(mp3FileName))
                 {
-                    Logger.Error($"The MP3 file for a residents voice recording was not generated.\nMP3: {mp3FileName}\nResident Id {CurrentDisplayState.Resident.Id} ({CurrentDisplayState.Resident.Name})");
+                    Logger.Error($"The MP3 file for a residents voice recording was not generated.\nMP3: {mp3FileName}\nResident Id {resident.Id} ({resident.Name})");
                     return;
                 }
 
-                var user = CurrentDisplayState.Resident.Users.FirstOrDefault(us => us.Id == CurrentDisplayState.Resident.SendMessageToUser.UserId);
+                var user = resident.Users.FirstOrDefault(us => us.Id == resident.SendMessageToUser.UserId);
 
                 var vmParams = new VoiceMessageParams
                 {
-                    ResidentId = CurrentDisplayState.Resident.Id,
-                    UserId = CurrentDisplayState.Resident.SendMessageToUser.UserId,
+                    ResidentId = resident.Id,
+                    UserId = resident.SendMessageToUser.UserId,
                     MessageTypeId = 2, // voice
                     Subject = "ResidentVM",
                     Description =
-                        $"{CurrentDisplayState.Kiosk.Name}>{CurrentDisplayState.Resident.DearName}>{user?.NickName} ({DateTime.Now:MMM d, yyyy h:mm tt})",
+                        $"{CurrentDisplayState.Kiosk.Name}>{resident.DearName}>{user?.NickName} ({DateTime.Now:MMM d, yyyy h:mm tt})",
                     DeviceInfo = CurrentDisplayState.Kiosk.MachineName,
 
                     FilePath = mp3FileName,
@@ -310,9 +311,9 @@ namespace SELDELOR.Genie.StateMachineEngine
 
                 // A reply to a selected message is attached to that message's thread. Otherwise
                 // the upload carries no thread id.
-                if (CurrentDisplayState.Resident.MessageViewer?.SelectedMessageId > 0)
+                if (resident.MessageViewer?.SelectedMessageId > 0)
                 {
-                    var selMsg = CurrentDisplayState.Resident.Messages.FirstOrDefault(m => m.Id == CurrentDisplayState.Resident.MessageViewer?.SelectedMessageId);
+                    var selMsg = resident.Messages.FirstOrDefault(m => m.Id == resident.MessageViewer?.SelectedMessageId);
                     if (selMsg != null)
                     {
                         vmParams.MessageThreadId = selMsg.MessageThreadId;
@@ -324,18 +325,18 @@ namespace SELDELOR.Genie.StateMachineEngine
 
                 if (_deleteVoiceRecorderWavFiles)
                 {
-                    Logger.Debug($"Deleting the voice recording wav file for Resident Id {CurrentDisplayState.Resident.Id}\nfile:{wavFilePath}");
+                    Logger.Debug($"Deleting the voice recording wav file for Resident Id {resident.Id}\nfile:{wavFilePath}");
                     File.Delete(wavFilePath);
                 }
             }
             catch (GenieInternetConnectionException ex)
             {
-                Logger.Error($"Kiosk is offline. The last voice recording file could not be uploaded.\nResident Id {CurrentDisplayState.Resident.Id} ({CurrentDisplayState.Resident.Name})");
+                Logger.Error($"Kiosk is offline. The last voice recording file could not be uploaded.\nResident Id {resident.Id} ({resident.Name})");
                 UpdateOfflineFlag(true, ex.BaseExceptionMessage);
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, $"The MP3 file of voice recording was not generated.\nResident Id {CurrentDisplayState.Resident.Id} ({CurrentDisplayState.Resident.Name})");
+                Logger.Error(ex, $"The MP3 file of voice recording was not generated.\nResident Id {resident.Id} ({resident.Name})");
             }
         }
 
@@ -405,14 +406,22 @@ namespace SELDELOR.Genie.StateMachineEngine
                 return null;
             }
 
-            var stateFile = File.ReadAllText(filePath);
-            // Field names must match exactly, because the file is written by SaveResidentState
-            // with the default serializer settings.
-            var rs = JsonSerializer.Deserialize<ResidentState>(stateFile,  new JsonSerializerOptions
+            ResidentState rs = null;
+            try
             {
-                PropertyNameCaseInsensitive = false,
-                IncludeFields = true
-            } );
+                var stateFile = File.ReadAllText(filePath);
+                // Field names must match exactly, because the file is written by SaveResidentState
+                // with the default serializer settings.
+                rs = JsonSerializer.Deserialize<ResidentState>(stateFile,  new JsonSerializerOptions
+                {
+                    PropertyNameCaseInsensitive = false,
+                    IncludeFields = true
+                } );
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex);
+            }
             if (rs == null)
             {
                 Logger.Error($"Failed to deserialize resident state from file: " + filePath);
@@ -452,9 +461,8 @@ namespace SELDELOR.Genie.StateMachineEngine
         {
             // Pre-load the FFMpeg binaries so playback starts instantly when they are needed later.
             _fFMpegFolder = ConfigurationManager.AppSettings["ffmpegFolder"];
-            // A missing ffmpegFolder setting leaves folderPath as the base directory, since
-            // Path.Combine ignores a null segment.
-            var folderPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, _fFMpegFolder);
+            // A missing ffmpegFolder setting leaves folderPath as the base directory.
+            var folderPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, _fFMpegFolder ?? string.Empty);
             _fullPathToFFMpegExe = Path.Combine(folderPath, "ffmpeg.exe");
 
             if (!File.Exists(_fullPathToFFMpegExe))

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using SELDELOR.Genie.ApiRequestService;
 using SELDELOR.Genie.Shared;
 using SELDELOR.Genie.Shared.Models;
 using SELDELOR.Genie.StateMachineEngine;
@@ -248,6 +250,64 @@ namespace SELDELOR.Genie.Tests
 
             Assert.Equal(KioskModeType.Resident, State.Kiosk.Mode);
             Assert.Equal(DisplayStateType.WelcomeState, _kiosk.LastDisplayState().State);
+        }
+
+        [Fact]
+        public void AnInfoTimeoutSetToZeroFallsBackToFiveMinutes()
+        {
+            var minutes = typeof(StateEngineClient).GetField("_genieInfoTimeoutMinutes", BindingFlags.NonPublic | BindingFlags.Instance);
+            TestSettings.Set(new Dictionary<string, string> { ["GenieInfoTimeoutMinutes"] = "0" });
+            minutes.SetValue(_kiosk.Sms.StateEngineClient, 0);
+            try
+            {
+                _kiosk.Button(ButtonCommands.Info);
+
+                Assert.Equal(DisplayStateType.GenieInfoState, _kiosk.LastDisplayState().State);
+                Assert.Equal(5 * 60000, InfoTimer().Interval);
+            }
+            finally
+            {
+                TestSettings.Set(new Dictionary<string, string> { ["GenieInfoTimeoutMinutes"] = "2" });
+                minutes.SetValue(_kiosk.Sms.StateEngineClient, 0);
+            }
+        }
+
+        [Fact]
+        public void AnOfflineKioskWithACorruptSavedStateShowsTheKeyAsUnrecognized()
+        {
+            var apiRequest = typeof(StateEngineClient).GetField("_apiRequest", BindingFlags.NonPublic | BindingFlags.Static);
+            var online = apiRequest.GetValue(null);
+            var savedState = Path.Combine(Path.GetTempPath(), "GenieResidentState12.json");
+            File.WriteAllText(savedState, "{\"Id\":");
+            const string offlineUrl = "http://genie-hub.invalid/api/";
+            apiRequest.SetValue(null, new ApiRequest(offlineUrl, new ApiTokenConfigDTO { ApiBaseUrl = offlineUrl, ClientId = HubFixture.ClientId, ClientSecret = HubFixture.ClientSecret, Audience = "genie-hub" }));
+            try
+            {
+                _kiosk.KeyIn(12);
+
+                Assert.True(_kiosk.LastDisplayState().Kiosk.UnrecognizedKeyCardId);
+                Assert.Null(State.Resident);
+            }
+            finally
+            {
+                apiRequest.SetValue(null, online);
+                File.Delete(savedState);
+            }
+        }
+
+        [Fact]
+        public void AClientIsCreatedWithoutAnFfmpegFolderSetting()
+        {
+            var apiRequest = (IApiRequest)typeof(StateEngineClient).GetField("_apiRequest", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            TestSettings.Set(new Dictionary<string, string> { ["ffmpegFolder"] = null });
+            try
+            {
+                Assert.NotNull(new StateEngineClient(apiRequest, State.Kiosk, null));
+            }
+            finally
+            {
+                TestSettings.Set(new Dictionary<string, string> { ["ffmpegFolder"] = "ffmpeg" });
+            }
         }
 
         private System.Timers.Timer InfoTimer() =>

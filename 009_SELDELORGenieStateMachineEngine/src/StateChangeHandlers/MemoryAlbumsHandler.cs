@@ -93,6 +93,7 @@ namespace SELDELOR.Genie.StateMachineEngine.StateChangeHandlers
                 indexOfAlbumToSelect = 0;
             }
 
+            _selectedAlbumIndex = indexOfAlbumToSelect;
             UpdateDisplayStateToIndicateSelected(indexOfAlbumToSelect);
 
             // Fills carousel positions 2 onward with the albums that follow, stopping at the end
@@ -177,9 +178,8 @@ namespace SELDELOR.Genie.StateMachineEngine.StateChangeHandlers
                         return false;
                     }
 
-                    // The index is advanced before the call. When it wraps to 0 inside
-                    // SelectAlbumAtIndex, the field still holds the larger value, so the next
-                    // press goes past the end again and selects album 0 again.
+                    // The index is advanced before the call; SelectAlbumAtIndex stores it after
+                    // wrapping past the last album to 0.
                     SelectAlbumAtIndex(++_selectedAlbumIndex);
 
                     return true;

@@ -113,7 +113,7 @@ namespace SELDELOR.Genie.StateMachineEngine.StateChangeHandlers
                                     {
                                         new StaticTextAndHeaderState()
                                         {
-                                            HeaderType = DisplayStateType.PhoneBookViewer,
+                                            HeaderType = DisplayStateType.MemoryAlbumTransferViewer,
                                             StaticText = StaticTextType.NewMemoryAlbumItems,
                                             ShowHiResidentName = true
                                         }
@@ -126,7 +126,7 @@ namespace SELDELOR.Genie.StateMachineEngine.StateChangeHandlers
                                     {
                                         new StaticTextAndHeaderState()
                                         {
-                                            HeaderType = DisplayStateType.MemoryAlbumTransferViewer,
+                                            HeaderType = DisplayStateType.PhoneBookViewer,
                                             StaticText = StaticTextType.NoNewSoGoingBackToHomeScreen,
                                             ShowHiResidentName = false
                                         }
