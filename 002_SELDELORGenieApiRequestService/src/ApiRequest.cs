@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using SELDELOR.Genie.ApiClient.Clients;
 using SELDELOR.Genie.ApiClient.Models;
@@ -70,7 +71,14 @@ namespace SELDELOR.Genie.ApiRequestService
             // vmUploadParams must be non-null; it is dereferenced here before any client call.
             Logger.Trace($"UploadVoiceMessageFile for residentId {vmUploadParams.ResidentId})");
             IMessagesClient client = new MessagesClient(_apiBaseUrl, AccessToken);
-            client.UploadVoice(vmUploadParams, false);
+            var result = client.UploadVoice(vmUploadParams, false);
+
+            // A positive severity is turned into an exception, so a failed upload is not taken as
+            // sent.
+            if (result?.ErrorSeverity > 0)
+            {
+                throw new ApplicationException(result.ErrorMessage);
+            }
         }
 
         public void LogResidentActivity(int residentId, ActivityType activationType,

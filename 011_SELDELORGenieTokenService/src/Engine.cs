@@ -42,7 +42,7 @@ namespace SELDELOR.Genie.TokenService
 
             try
             {
-                var restClient = new RestClient(_config.ApiBaseUrl);
+                using var restClient = new RestClient(_config.ApiBaseUrl);
                 var request    = new RestRequest("token", Method.Post);
                
                 var body = new Auth0Credentials
