@@ -83,6 +83,7 @@ namespace SELDELOR.Genie.UpdateInstaller
                             SystemEventLogType.UpdateInstaller, EventLogEntryType.Warning);
                     }
                 }
+                var allInstalled = true;
                 foreach (var updateLevel in levels)
                 {
                     string zipPath = null, scriptPath = null;
@@ -123,9 +124,15 @@ namespace SELDELOR.Genie.UpdateInstaller
                             RedirectStandardOutput = true,
                             CreateNoWindow = true
                         };
-                        var proc = new Process { StartInfo = procStartInfo };
+                        using var proc = new Process { StartInfo = procStartInfo };
                         proc.Start();
+                        // The output is read to its end, so a full pipe cannot hold the script up.
+                        proc.StandardOutput.ReadToEnd();
                         proc.WaitForExit();
+                        if (proc.ExitCode != 0)
+                        {
+                            throw new ApplicationException($"Update {updateLevel} failed: {InstallFile} exited with code {proc.ExitCode}");
+                        }
                         SystemEventLogger.WriteEntry($"Update {updateLevel} has been installed", SystemEventLogType.UpdateInstaller);
                         client.PutUpdateLevel(updateId, updateLevel);
                     }
@@ -133,6 +140,7 @@ namespace SELDELOR.Genie.UpdateInstaller
                     {
                         SystemEventLogger.WriteEntry(ex.Message, SystemEventLogType.UpdateInstaller, EventLogEntryType.Error);
                         SetLabelText(lblLaunchMain, ex.Message, true);
+                        allInstalled = false;
                     }
                     finally
                     {
@@ -147,8 +155,13 @@ namespace SELDELOR.Genie.UpdateInstaller
                         {
                             ReplaceFileText(scriptPath, "REM PAUSE -- edited --", "PAUSE");
                         }
-                        SetLabelText(lblLaunchMain, !hasUpdates ? "Already up to date" : "Updates installed successfully");
                     }
+                }
+
+                // A failed level keeps its error on the label.
+                if (allInstalled)
+                {
+                    SetLabelText(lblLaunchMain, !hasUpdates ? "Already up to date" : "Updates installed successfully");
                 }
             }
             catch (Exception ex)

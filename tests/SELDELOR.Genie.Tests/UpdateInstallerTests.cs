@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using Xunit;
 
@@ -55,6 +56,30 @@ namespace SELDELOR.Genie.Tests
                 Assert.Empty(kiosk["PendingUpdateLevels"].AsArray());
                 Assert.Contains(3, kiosk["InstalledUpdateLevels"].AsArray().Select(l => (int)l));
                 Assert.Contains("Update 3 has been installed", EventLogText);
+            }
+        }
+
+        [Fact]
+        public void LevelWhoseInstallScriptFailsAfterMuchOutputIsNotRecorded()
+        {
+            var package = Path.Combine(_folder, "update-5.zip");
+            Directory.CreateDirectory(_folder);
+            using (var zip = ZipFile.Open(package, ZipArchiveMode.Create))
+            using (var script = new StreamWriter(zip.CreateEntry("5/Install.bat").Open()))
+            {
+                script.Write("head -c 300000 /dev/zero | tr '\\0' x\nexit 3\n");
+            }
+
+            using (var hub = HubFixture.Start(d =>
+                   {
+                       d["kiosks"][0]["PendingUpdateLevels"][0] = 5;
+                       d["blobs"]["genie/updates/5.zip"] = package;
+                   }, _storage.ConnectionString))
+            {
+                RunInstaller(hub);
+
+                Assert.Equal(5, (int)hub.State["kiosks"][0]["PendingUpdateLevels"][0]);
+                Assert.Contains("exited with code 3", EventLogText);
             }
         }
 
