@@ -81,14 +81,14 @@ namespace SELDELOR.Genie.ApiRequestService
             }
         }
 
-        public void LogResidentActivity(int residentId, ActivityType activationType,
+        public void LogResidentActivity(int residentId, ActivityType activityType,
                                         ResidentActivityData activityData = null)
         {
             ResidentsClient residentClient = new ResidentsClient(_apiBaseUrl, AccessToken);
             // The server's activity id is the enum value plus one, e.g. an ActivityType of 0 is
             // sent as 1; reordering the enum changes what is logged.
-            int activityId = (int)activationType + 1;
-            ((IResidentsClient)residentClient).LogActivity(residentId, activityId, activityData);
+            int activityId = (int)activityType + 1;
+            residentClient.LogActivity(residentId, activityId, activityData);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace SELDELOR.Genie.ApiRequestService
         /// <summary>
         /// activityData is optional and is passed on unchanged, including when null.
         /// </summary>
-        void LogResidentActivity(int residentId, ActivityType activationType,
+        void LogResidentActivity(int residentId, ActivityType activityType,
                                  ResidentActivityData activityData = null);
         ResidentActivationModel GetResidentActivationInfo(int residentId, int activationMethod,
                                                           int maxMessagesPerUser);
