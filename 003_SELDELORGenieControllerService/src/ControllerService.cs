@@ -255,52 +255,49 @@ namespace SELDELOR.Genie.ControllerService
 
                     //Response to known button events from the hardware
                     //For previous reading
-                    var keystate = _buttonReading[ButtonIndexKeyState];
-                    var managerState = _buttonReading[ButtonIndexManagerIndicator];
-                    var handset = _buttonReading[_buttonIndexPhoneState];
-                    var rangestate = _buttonReading[ButtonIndexRangeState];
-                    var decimalValue = GetDecimalValue(_buttonReading);
-                    // The unprefixed values come from the stored reading taken before this poll.
-                    var buttonsArray = new bool[NumButtons + 1];
+                    var previousKeyState = _buttonReading[ButtonIndexKeyState];
+                    var previousManagerState = _buttonReading[ButtonIndexManagerIndicator];
+                    var previousHandset = _buttonReading[_buttonIndexPhoneState];
+                    var previousRangeState = _buttonReading[ButtonIndexRangeState];
+                    var previousDecimalValue = GetDecimalValue(_buttonReading);
+                    var previousButtonsArray = new bool[NumButtons + 1];
 
                     for (var index = 1; index <= NumButtons; index++)
                     {
-                        buttonsArray[index] = _buttonReading[index];
+                        previousButtonsArray[index] = _buttonReading[index];
                     }
 
                     //For current reading
-                    var priorKeyState = currentReading[ButtonIndexKeyState];
-                    var priorManagerState = currentReading[ButtonIndexManagerIndicator];
-                    var priorHandset = currentReading[_buttonIndexPhoneState];
-                    var priorRangeState = currentReading[ButtonIndexRangeState];
-                    var priorDecimalValue = GetDecimalValue(currentReading);
-                    // The prior* values come from the new reading, so every message below carries
-                    // the new state.
-                    var priorButtonsArray = new bool[NumButtons + 1];
+                    var currentKeyState = currentReading[ButtonIndexKeyState];
+                    var currentManagerState = currentReading[ButtonIndexManagerIndicator];
+                    var currentHandset = currentReading[_buttonIndexPhoneState];
+                    var currentRangeState = currentReading[ButtonIndexRangeState];
+                    var currentDecimalValue = GetDecimalValue(currentReading);
+                    var currentButtonsArray = new bool[NumButtons + 1];
 
                     for (var index = 1; index <= NumButtons; index++)
                     {
                         // The handset stays false here so that it never counts as a button press.
                         if (index != _buttonIndexPhoneState)
-                            priorButtonsArray[index] = currentReading[index];
+                            currentButtonsArray[index] = currentReading[index];
                     }
 
                     // The new reading becomes the baseline for the next poll.
                     _buttonReading = currentReading;
 
                     //Which response type did this cause?
-                    var hasKeyStateChanged = priorKeyState != keystate;
-                    var hasManagerStateChanged = priorManagerState != managerState;
-                    var hasHandsetChanged = priorHandset != handset;
-                    var hasRangeStateChanged = priorRangeState != rangestate;
-                    var hasValueChanged = priorDecimalValue != decimalValue;
+                    var hasKeyStateChanged = currentKeyState != previousKeyState;
+                    var hasManagerStateChanged = currentManagerState != previousManagerState;
+                    var hasHandsetChanged = currentHandset != previousHandset;
+                    var hasRangeStateChanged = currentRangeState != previousRangeState;
+                    var hasValueChanged = currentDecimalValue != previousDecimalValue;
 
                     var changedButtonsArray = new bool[NumButtons + 1];
                     for (var index = 1; index <= NumButtons; index++)
                     {
                         // True only when the button is down now and was up before. Releases are
                         // not reported.
-                        changedButtonsArray[index] = priorButtonsArray[index] && !buttonsArray[index];
+                        changedButtonsArray[index] = currentButtonsArray[index] && !previousButtonsArray[index];
                     }
 
                     var numTrue = changedButtonsArray.Count(b => b);
@@ -331,19 +328,19 @@ namespace SELDELOR.Genie.ControllerService
 
                         // Any change in the code, the key state or the manager flag sends the full
                         // new key card state.
-                        var messageBody = CreateMessageBodyFromKeyCard(priorDecimalValue, priorKeyState, priorManagerState);
+                        var messageBody = CreateMessageBodyFromKeyCard(currentDecimalValue, currentKeyState, currentManagerState);
                         Logger.Debug($"Sending key card event. Message={messageBody}");
                         _messageQueueKeyCard.Send(messageBody);
                     }
                     if (hasRangeStateChanged)
                     {
-                        var messageBody = CreateMessageBodyFromButton(ButtonIndexRangeState, priorRangeState);
+                        var messageBody = CreateMessageBodyFromButton(ButtonIndexRangeState, currentRangeState);
                         Logger.Debug($"Sending range event. Message={messageBody}");
                         _messageQueueButton.Send(messageBody);
                     }
                     if (hasHandsetChanged)
                     {
-                        var messageBody = CreateMessageBodyFromButton(_buttonIndexPhoneState, priorHandset, true);
+                        var messageBody = CreateMessageBodyFromButton(_buttonIndexPhoneState, currentHandset, true);
                         _messageQueueButton.Send(messageBody);
                     }
                 }
@@ -372,11 +369,11 @@ namespace SELDELOR.Genie.ControllerService
                     // Other devices are ignored. A later matching device replaces the current one.
                     if (e.DisplayName != ControllerName)
                     {
-                        Logger.Error("Event.DisplayName (" + e.DisplayName + ") DOES NOT MATCH ControllerName (HID-compliant game controller)");
+                        Logger.Error("Event.DisplayName (" + e.DisplayName + ") DOES NOT MATCH ControllerName (" + ControllerName + ")");
                         return;
                     }
                     _controller = e;
-                    Logger.Info("Raw game controller added. Name=HID-compliant game controller");
+                    Logger.Info("Raw game controller added. Name=" + ControllerName);
                 }
             }
             catch (Exception ex)
@@ -397,7 +394,7 @@ namespace SELDELOR.Genie.ControllerService
                     if (e == _controller)
                     {
                         _controller = null;
-                        Logger.Info("Raw game controller removed. Name=HID-compliant game controller");
+                        Logger.Info("Raw game controller removed. Name=" + ControllerName);
                         _polling?.Stop();
                     }
                 }
@@ -462,20 +459,20 @@ namespace SELDELOR.Genie.ControllerService
             }
 
             //Handset
-            var priorHandset = _buttonReading[_buttonIndexPhoneState];
-            builder.Append($"B{_buttonIndexPhoneState}: {priorHandset}");
+            var handset = _buttonReading[_buttonIndexPhoneState];
+            builder.Append($"B{_buttonIndexPhoneState}: {handset}");
 
             //Key state
-            var priorKeyState = _buttonReading[ButtonIndexKeyState];
-            builder.Append($" | B0:{priorKeyState}");
+            var keyState = _buttonReading[ButtonIndexKeyState];
+            builder.Append($" | B0:{keyState}");
 
             //Manager state
-            var priorManagerState = _buttonReading[ButtonIndexManagerIndicator];
-            builder.Append($" | B12:{priorManagerState}");
+            var managerState = _buttonReading[ButtonIndexManagerIndicator];
+            builder.Append($" | B12:{managerState}");
 
             //Range state
-            var priorRangeState = _buttonReading[ButtonIndexRangeState];
-            builder.Append($" | B31:{priorRangeState}");
+            var rangeState = _buttonReading[ButtonIndexRangeState];
+            builder.Append($" | B31:{rangeState}");
 
             //This full sequence of buttons
             var binaryString = GetBinaryString(_buttonReading);
@@ -491,7 +488,7 @@ namespace SELDELOR.Genie.ControllerService
 
             var messageKeyCard = "Key ";
             var messageHandset = "Handset:";
-            if (priorKeyState)
+            if (keyState)
             {
                 messageKeyCard = messageKeyCard + "In:[" + decimalValue + "]";
             }
@@ -499,7 +496,7 @@ namespace SELDELOR.Genie.ControllerService
             {
                 messageKeyCard = messageKeyCard + "Out:[" + decimalValue + "]";
             }
-            if (priorHandset)
+            if (handset)
             {
                 messageHandset += "[Down]";
             }
