@@ -20,7 +20,7 @@ namespace SELDELOR.Genie.Tests
         {
             foreach (var queue in KioskFixture.QueueNames) Directory.CreateDirectory(Queue(queue));
             Panel();
-            var bin = Path.Combine(HubFixture.RepoRoot, "003_SELDELORGenieControllerService", "bin", "Debug", "net48");
+            var bin = Path.Combine(HubFixture.RepoRoot, "SELDELOR.Genie.ControllerService", "bin", "Debug", "net48");
             var start = new ProcessStartInfo("mono-service", $"--no-daemon -l:\"{Path.Combine(_root, "lock")}\" -d:\"{bin}\" SELDELOR.Genie.ControllerService.exe") { UseShellExecute = false };
             start.EnvironmentVariables["GENIE_MSMQ_ROOT"] = Path.Combine(_root, "msmq");
             start.EnvironmentVariables["GENIE_PANEL_FILE"] = Path.Combine(_root, "panel.txt");
