@@ -109,7 +109,7 @@ partial class ControlPanel
         this.btnGo.TabIndex = 10;
         this.btnGo.Text = "Go";
         this.btnGo.UseVisualStyleBackColor = false;
-        this.btnGo.Click += new System.EventHandler(this.Go_Click);
+        this.btnGo.Click += new System.EventHandler(this.btnGo_Click);
         // 
         // btnNext
         // 

@@ -99,7 +99,7 @@ public partial class ControlPanel : Form
         _sms.ButtonPressReceived(this, new MessageEventArgs { MessageBody = MakeControllerButtonMessage(KeypadCommands.TelephoneHandset, true, true) });
     }
 
-    private void Go_Click(object? sender, EventArgs e)
+    private void btnGo_Click(object? sender, EventArgs e)
     {
         _sms.ButtonPressReceived(this, new MessageEventArgs { MessageBody = MakeControllerButtonMessage(KeypadCommands.CheckIn)});
     }
