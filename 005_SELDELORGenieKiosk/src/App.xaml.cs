@@ -22,13 +22,7 @@ using ServiceController = System.ServiceProcess.ServiceController;
 
 namespace SELDELOR.Genie.Kiosk
 {
-    using System;
-    using System.Configuration;
-    using System.Text.Json;
     using System.Windows;
-    using SELDELOR.Genie.MessageQueuing;
-    using SELDELOR.Genie.Shared.Models;
-    using NLog;
     using Environment = System.Environment;
 
     /// <summary>

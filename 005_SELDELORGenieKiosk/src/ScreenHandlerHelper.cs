@@ -17,9 +17,9 @@ namespace SELDELOR.Genie.Kiosk
             {
                 if (screens.Length > 0)
                 {
-                    var v = screens.FirstOrDefault(s => s.DeviceName.Contains(withName));
-                    if (v != null)
-                        return v;
+                    var screen = screens.FirstOrDefault(s => s.DeviceName.Contains(withName));
+                    if (screen != null)
+                        return screen;
                 }
             }
             catch
