@@ -38,7 +38,6 @@ namespace SELDELOR.Genie.Kiosk.Shared.Resources.Language
             IsRightToLeft = false;
             _regFontSize = DefaultRegFontSize;
             _minFontSize = DefaultMinFontSize;
-            _regFontSize = DefaultRegFontSize;
             _headingFontSize = DefaultHeadingFontSize;
             IsLoaded = false;
         }
