@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Configuration;
 using System.Diagnostics;
-using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -44,14 +43,14 @@ namespace SELDELOR.Genie.MediaSync
 
         private bool _isError;
 
-        public bool IsInitialized { [SuppressMessage("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")] get; private set; }
+        public bool IsInitialized { get; private set; }
 
-        public bool IsSyncing { [SuppressMessage("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")] get; private set; }
+        public bool IsSyncing { get; private set; }
 
-        public int IntervalAssets { [SuppressMessage("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")] get; [SuppressMessage("Microsoft.Performance", "CA1813:AvoidUnsealedAttributes")] set; }
+        public int IntervalAssets { get; set; }
 
 
-        public bool UseJsonData { [SuppressMessage("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")] get; [SuppressMessage("Microsoft.Performance", "CA1813:AvoidUnsealedAttributes")] set; }
+        public bool UseJsonData { get; set; }
 
         public Engine()
         {
@@ -99,14 +98,6 @@ namespace SELDELOR.Genie.MediaSync
 
             var connectionString = ConfigurationManager.AppSettings["StorageConnectionString"];
             _mediaStorageManager = new MediaStorageManager(connectionString!);
-
-            _pathJsonFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, JsonFilename);
-
-            //Remove the file since it's not used anymore
-            if (File.Exists(_pathJsonFile))
-            {
-                File.Delete(_pathJsonFile);
-            }
 
             var rootFolder = Path.GetPathRoot(AppDomain.CurrentDomain.BaseDirectory);
             // The media root is placed on the drive of the application folder. For example, a base
@@ -424,7 +415,7 @@ namespace SELDELOR.Genie.MediaSync
                             }
 
                             // Converted blobs are first written under their original .m4a name
-                            // next to the target. ConvertM4AToWav reads that file, writes
+                            // next to the target. ConvertM4AToMp3 reads that file, writes
                             // FullName, and then deletes the .m4a.
                             File.WriteAllBytes(syncBlob.IsConvertToMp3 ? Path.Combine(syncBlob.Path!, syncBlob.FilenameOrigin!) : syncBlob.FullName!, blobBytes);
 
@@ -1465,21 +1456,21 @@ namespace SELDELOR.Genie.MediaSync
 
             // Only .m4a is converted. Any other extension returns a message that the caller logs
             // as an error.
-            var blobMissingExtension = Path.GetExtension(mediaBlob.FilenameOrigin);
+            var originExtension = Path.GetExtension(mediaBlob.FilenameOrigin);
 
-            if (blobMissingExtension == ".m4a")
+            if (originExtension == ".m4a")
             {
-                result = ConvertM4AToWav(mediaBlob);
+                result = ConvertM4AToMp3(mediaBlob);
             }
             else
             {
-                result = $"Audio media type not supported: {blobMissingExtension}";
+                result = $"Audio media type not supported: {originExtension}";
             }
 
             return result;
         }
 
-        private static string? ConvertM4AToWav(MediaBlobModel mediaBlob)
+        private static string? ConvertM4AToMp3(MediaBlobModel mediaBlob)
         {
             string? result;
 
