@@ -1335,9 +1335,9 @@ namespace SELDELOR.Genie.MediaSync
                         }
                     }
 
-                    foreach (var str in subDirs.Select(x => x))
+                    foreach (var subDir in subDirs)
                     {
-                        dirs.Push(str);
+                        dirs.Push(subDir);
                     }
                 }
             }
@@ -1402,9 +1402,9 @@ namespace SELDELOR.Genie.MediaSync
                     }
                     else
                     {
-                        foreach (var str in subDirs.Select(x => x))
+                        foreach (var subDir in subDirs)
                         {
-                            dirs.Push(str);
+                            dirs.Push(subDir);
                         }
                     }
                 }
