@@ -188,8 +188,8 @@ namespace SELDELOR.Genie.StateMachineEngine
                     }
                     case InternalEngineActionType.KioskManagerAction:
                     {
-                        var mh = new KioskManagerHandler();
-                        mh.TransferFromHandler(Engine.GEDS.Inst.State);
+                        var managerHandler = new KioskManagerHandler();
+                        managerHandler.TransferFromHandler(Engine.GEDS.Inst.State);
                         break;
                     }
                     case InternalEngineActionType.KioskIsActivating:
@@ -228,13 +228,13 @@ namespace SELDELOR.Genie.StateMachineEngine
                             // dropped.
                             if (Engine.GEDS.Inst.Kiosk.Mode == KioskModeType.Kiosk && Engine.GEDS.Inst.State == DisplayStateType.GenieInfoManualMediaItemState)
                             {
-                                var bh = new GenieInfoManualMediaItemHandler();
-                                bh.HandleSpecialAction(SpecialActionType.MediaEndedAction, message);
+                                var handler = new GenieInfoManualMediaItemHandler();
+                                handler.HandleSpecialAction(SpecialActionType.MediaEndedAction, message);
                             }
                             else if (Engine.GEDS.Inst.Kiosk.Mode == KioskModeType.Kiosk && Engine.GEDS.Inst.State == DisplayStateType.PromotionalState)
                             {
-                                var bh = new PromotionalHandler(_apiRequest);
-                                bh.HandleSpecialAction(SpecialActionType.MediaEndedAction, message);
+                                var handler = new PromotionalHandler(_apiRequest);
+                                handler.HandleSpecialAction(SpecialActionType.MediaEndedAction, message);
                             }
 
                             // Memory album and user message playback belong to a resident session,
@@ -243,13 +243,13 @@ namespace SELDELOR.Genie.StateMachineEngine
                             {
                                 if (Engine.GEDS.Inst.State == DisplayStateType.MemoryAlbumItemState)
                                 {
-                                    var bh = new MemoryAlbumMediaItemHandler(_apiRequest);
-                                    bh.HandleSpecialAction(SpecialActionType.MediaEndedAction, message);
+                                    var handler = new MemoryAlbumMediaItemHandler(_apiRequest);
+                                    handler.HandleSpecialAction(SpecialActionType.MediaEndedAction, message);
                                 }
                                 else if (Engine.GEDS.Inst.State == DisplayStateType.UserMessageState)
                                 {
-                                    var bh = new UserMessageHandler(_apiRequest);
-                                    bh.HandleSpecialAction(SpecialActionType.MediaEndedAction, message);
+                                    var handler = new UserMessageHandler(_apiRequest);
+                                    handler.HandleSpecialAction(SpecialActionType.MediaEndedAction, message);
                                 }
                             }
                         }
@@ -424,16 +424,16 @@ namespace SELDELOR.Genie.StateMachineEngine
         private static void ResetCurrentDisplayState()
         {
             GetLogger().Trace("ResetCurrentDisplayState()");
-            var s = "Resetting Display State Object:";
+            var message = "Resetting Display State Object:";
             try
             {
-                s += "...Current";
+                message += "...Current";
                 Engine.GEDS.Inst.State = DisplayStateType.NoState;
                 Engine.GEDS.Inst.TransferredFromHandlerForStateType = DisplayStateType.NoState;
 
                 if (Engine.GEDS.Inst.Kiosk != null)
                 {
-                    s += "...Kiosk";
+                    message += "...Kiosk";
                     Engine.GEDS.Inst.Kiosk.Mode = KioskModeType.NotModalKiosk;
                     Engine.GEDS.Inst.Kiosk.UnrecognizedKeyCardId = false;
                     Engine.GEDS.Inst.Kiosk.IsDeActivating = false;
@@ -444,7 +444,7 @@ namespace SELDELOR.Genie.StateMachineEngine
 
                 if (Engine.GEDS.Inst.Resident != null)
                 {
-                    s += "...Resident";
+                    message += "...Resident";
                     // Collections are cleared before the resident is dropped, so any other holder
                     // of these lists sees them empty.
                     Engine.GEDS.Inst.Resident.PhoneBook?.Users?.Clear();
@@ -459,15 +459,15 @@ namespace SELDELOR.Genie.StateMachineEngine
                     Engine.GEDS.Inst.Resident = null!;
                 }
 
-                s += "...Done.";
+                message += "...Done.";
             }
             catch (Exception ex)
             {
-                s += "\n*** An exception was caught in ResetCurrentDisplayState()";
+                message += "\n*** An exception was caught in ResetCurrentDisplayState()";
                 LogException(System.Reflection.MethodInfo.GetCurrentMethod()?.Name, ex);
             }
 
-            GetLogger().Debug(s);
+            GetLogger().Debug(message);
         }
 
         /// <summary>

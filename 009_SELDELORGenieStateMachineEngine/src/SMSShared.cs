@@ -37,12 +37,12 @@ namespace SELDELOR.Genie.StateMachineEngine
             }
 
             // before anything else, verify the message queues are installed. If not, crash.
-            var s = CustomMessageQueue.AllQueuesInstalled();
+            var missingQueues = CustomMessageQueue.AllQueuesInstalled();
             // AllQueuesInstalled returns the missing queues as text, so any non-empty result means
             // startup must fail.
-            if (s != string.Empty)
+            if (missingQueues != string.Empty)
             {
-                Logger.Fatal($"One or more required message queues are not installed: {s}");
+                Logger.Fatal($"One or more required message queues are not installed: {missingQueues}");
                 throw new ApplicationException("SMSShared: MSMQ error. At least one message queue is not installed.");
             }
 
@@ -75,19 +75,19 @@ namespace SELDELOR.Genie.StateMachineEngine
             // the state machine engine and dependencies.
             try
             {
-                var s = "\n\n*** Kiosk bootstrap sequence started.";
+                var message = "\n\n*** Kiosk bootstrap sequence started.";
                 if (args != null)
                 {
                     if (args.KioskManagerActivation)
                     {
-                        s += "\n    Interrupted the activation of a managers key";
+                        message += "\n    Interrupted the activation of a managers key";
                     }
                     else
                     {
-                        s += $"\n    Interrupted activation of resident key {args.ActivateKeyCardId}";
+                        message += $"\n    Interrupted activation of resident key {args.ActivateKeyCardId}";
                     }
                 }
-                Logger.Info(s);
+                Logger.Info(message);
 
                 // The state machine engine and its high level dependents are guaranteed to be non-operational as of now
                 _stateMachineEngineClient = null; // allow the system to make a new client
@@ -104,27 +104,27 @@ namespace SELDELOR.Genie.StateMachineEngine
                 // If we haven't engaged the controller service, it's time.
                 EngageControllerService();
 
-                s = "\n*** Kiosk bootstrap sequence complete.";
+                message = "\n*** Kiosk bootstrap sequence complete.";
                 if (args != null)
                 {
                     if (args.KioskManagerActivation)
                     {
-                        s += "Resuming manager activation.\n";
+                        message += "Resuming manager activation.\n";
                     }
                     else
                     {
-                        s += $"Resuming resident activation for key {args.ActivateKeyCardId}).\n";
+                        message += $"Resuming resident activation for key {args.ActivateKeyCardId}).\n";
                     }
 
-                    Logger.Info(s);
+                    Logger.Info(message);
                     // After an interrupted activation, the card or manager activation is replayed
                     // instead of entering ambient mode.
                     StateEngineClient.AutoActivateAfterBootstrapped(args);
                 }
                 else
                 {
-                    s += $"Entering ambient mode.\n\n";
-                    Logger.Info(s);
+                    message += $"Entering ambient mode.\n\n";
+                    Logger.Info(message);
 
                     StateEngineClient.ChangeStateToAmbientMode(); // enter ambient mode
                     SendCurrentDisplayState(); // send the resident key card image.
@@ -224,14 +224,14 @@ namespace SELDELOR.Genie.StateMachineEngine
 
             // Card events are dropped until the display has reported ready. The status is updated
             // only after that check, so the first event after ready is seen against NONE.
-            var km = JsonSerializer.Deserialize<KeyCardMessage>(e.MessageBody, new JsonSerializerOptions { PropertyNameCaseInsensitive = false, IncludeFields = true });
-            if (km == null || !DisplayIsReady)
+            var keyCardMessage = JsonSerializer.Deserialize<KeyCardMessage>(e.MessageBody, new JsonSerializerOptions { PropertyNameCaseInsensitive = false, IncludeFields = true });
+            if (keyCardMessage == null || !DisplayIsReady)
             {
                 Logger.Debug("Received a key card event but display is not ready. No operation performed.");
                 return;
             }
 
-            _keySlotStatus = km.State ? KeySlotStatusType.KEYCARD_IS_INSERTED : KeySlotStatusType.KEYCARD_IS_REMOVED;
+            _keySlotStatus = keyCardMessage.State ? KeySlotStatusType.KEYCARD_IS_INSERTED : KeySlotStatusType.KEYCARD_IS_REMOVED;
 
             // key card init messages are scheduled. They should be ignored since the user shouldn't have
             // had an opportunity to use a key card yet.
@@ -241,13 +241,13 @@ namespace SELDELOR.Genie.StateMachineEngine
                 return;
             }
 
-            if (km.State)
+            if (keyCardMessage.State)
             {
-                StateEngineClient?.KeyInserted(km.Value, km.IsManager);
+                StateEngineClient?.KeyInserted(keyCardMessage.Value, keyCardMessage.IsManager);
             }
             else
             {
-                StateEngineClient?.KeyRemoved(km.Value, km.IsManager);
+                StateEngineClient?.KeyRemoved(keyCardMessage.Value, keyCardMessage.IsManager);
             }
         }
 
@@ -255,26 +255,26 @@ namespace SELDELOR.Genie.StateMachineEngine
         {
             Logger.Trace("ButtonPressReceived()");
 
-            var bm = JsonSerializer.Deserialize<ButtonMessage>(e.MessageBody, new JsonSerializerOptions { PropertyNameCaseInsensitive = false, IncludeFields = true });
+            var buttonMessage = JsonSerializer.Deserialize<ButtonMessage>(e.MessageBody, new JsonSerializerOptions { PropertyNameCaseInsensitive = false, IncludeFields = true });
 
-            Logger.Debug($"ButtonPressReceived. Message={bm}");
+            Logger.Debug($"ButtonPressReceived. Message={buttonMessage}");
 
             // Button id 31 is a rather bizarre JADE timer-driven event. Ignore it.
-            if (bm == null || bm.ButtonId == 31 || !DisplayIsReady)
+            if (buttonMessage == null || buttonMessage.ButtonId == 31 || !DisplayIsReady)
             {
                 return;
             }
 
-            if (bm.IsPhone) // Hook state (on/off)
+            if (buttonMessage.IsPhone) // Hook state (on/off)
             {
                 // For the phone, true means on hook. The host keeps its copy so it can seed a
                 // rebuilt client.
-                _handsetStatus = bm.State ? HandsetStatusType.ON_HOOK : HandsetStatusType.OFF_HOOK;
+                _handsetStatus = buttonMessage.State ? HandsetStatusType.ON_HOOK : HandsetStatusType.OFF_HOOK;
                 StateEngineClient?.ProcessHandsetStateChange(_handsetStatus);
             }
             else // any other button state (on/off)
             {
-                StateEngineClient?.ProcessButtonAction(bm.ButtonId, bm.State);
+                StateEngineClient?.ProcessButtonAction(buttonMessage.ButtonId, buttonMessage.State);
             }
         }
 
