@@ -42,11 +42,11 @@ namespace SELDELOR.Genie.SystemEventLogging
 
         #region Private Methods
 
-        private static string EventLogLiteral(SystemEventLogType queueName)
+        private static string EventLogLiteral(SystemEventLogType logType)
         {
             string result;
 
-            switch (queueName)
+            switch (logType)
             {
                 case SystemEventLogType.EventLog:
                     result = EventLogEventLog;
