@@ -82,8 +82,8 @@ namespace SELDELOR.Genie.TokenService
                     expiry       = expiry.AddSeconds(int.Parse(token.expires_in));
                     // Formatting and re-parsing drops the fractional seconds, e.g. 12:00:05.734
                     // plus 3600 becomes 13:00:05.
-                    var str      = expiry.ToString("yyyy-MM-dd HH:mm:ss");
-                    _tokenExpiry = DateTime.Parse(str);
+                    var expiryText = expiry.ToString("yyyy-MM-dd HH:mm:ss");
+                    _tokenExpiry = DateTime.Parse(expiryText);
                 }
 
                 Logger.Trace("GenerateToken()  End.");
