@@ -20,7 +20,7 @@ namespace SELDELOR.Genie.UpdateInstaller
     {
         private const string InstallFile = "Install.bat";
         private static readonly string UpdatesRoute = Path.Combine("Deployments", "Updates");
-        private const string DevContainer = "genie";
+        private const string GenieContainer = "genie";
         private readonly string _apiBaseUrl;
         private string _accessToken;
         private readonly string _machineName;
@@ -67,7 +67,7 @@ namespace SELDELOR.Genie.UpdateInstaller
                 {
                     throw new ApplicationException(update.ErrorMessage);
                 }
-                var updateId = update.Id;
+                var kioskId = update.Id;
                 var levels = update.UpdateLevels;
                 var hasUpdates = levels.Length > 0;
                 if (hasUpdates)
@@ -95,7 +95,7 @@ namespace SELDELOR.Genie.UpdateInstaller
                         // Download the update zip file into a temp folder
                         zipPath = Path.Combine(Path.GetTempPath(), $"{updateLevel}.zip");
                         var blobName = $"updates/{updateLevel}.zip";
-                        var blobError = _downloadHelper.DownloadBlobAsync(DevContainer, blobName, zipPath).Result;
+                        var blobError = _downloadHelper.DownloadBlobAsync(GenieContainer, blobName, zipPath).Result;
                         if (!string.IsNullOrEmpty(blobError))
                         {
                             throw new ApplicationException(blobError);
@@ -134,7 +134,7 @@ namespace SELDELOR.Genie.UpdateInstaller
                             throw new ApplicationException($"Update {updateLevel} failed: {InstallFile} exited with code {proc.ExitCode}");
                         }
                         SystemEventLogger.WriteEntry($"Update {updateLevel} has been installed", SystemEventLogType.UpdateInstaller);
-                        client.PutUpdateLevel(updateId, updateLevel);
+                        client.PutUpdateLevel(kioskId, updateLevel);
                     }
                     catch (Exception ex)
                     {
@@ -201,19 +201,19 @@ namespace SELDELOR.Genie.UpdateInstaller
 
         private static void ExtractZipContent(string fileZipPath, string outputFolder)
         {
-            ZipFile zf = null;
+            ZipFile zipFile = null;
             try
             {
                 var baseFolder = Path.GetFullPath(outputFolder)
                     .TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
-                var fs = File.OpenRead(fileZipPath);
-                zf = new ZipFile(fs);
-                foreach (ZipEntry zipEntry in zf)
+                var fileStream = File.OpenRead(fileZipPath);
+                zipFile = new ZipFile(fileStream);
+                foreach (ZipEntry zipEntry in zipFile)
                 {
                     if (!zipEntry.IsFile) continue;
                     var entryFileName = zipEntry.Name;
                     var buffer = new byte[4096];
-                    var zipStream = zf.GetInputStream(zipEntry);
+                    var zipStream = zipFile.GetInputStream(zipEntry);
                     var fullZipToPath = Path.GetFullPath(Path.Combine(outputFolder, entryFileName));
                     if (!fullZipToPath.StartsWith(baseFolder, StringComparison.OrdinalIgnoreCase))
                     {
@@ -230,10 +230,10 @@ namespace SELDELOR.Genie.UpdateInstaller
             }
             finally
             {
-                if (zf != null)
+                if (zipFile != null)
                 {
-                    zf.IsStreamOwner = true; // Makes close also shut the underlying stream
-                    zf.Close(); // Ensure we release resources
+                    zipFile.IsStreamOwner = true; // Makes close also shut the underlying stream
+                    zipFile.Close(); // Ensure we release resources
                 }
             }
         }
@@ -261,8 +261,8 @@ namespace SELDELOR.Genie.UpdateInstaller
         {
             if (label.InvokeRequired)
             {
-                var cb = new SetLabelTextCallback(SetLabelText);
-                Invoke(cb, label, text, isError);
+                var callback = new SetLabelTextCallback(SetLabelText);
+                Invoke(callback, label, text, isError);
             }
             else
             {
