@@ -15,24 +15,24 @@ namespace SELDELOR.Genie.Sync
         {
             //read configuration variable for interval
 
-            int vIntervalAssets = int.Parse(ConfigurationManager.AppSettings["IntervalAssets"]);
+            int intervalAssets = int.Parse(ConfigurationManager.AppSettings["IntervalAssets"]);
 
             //call the media sync engine
-            var vEngine = new MediaSync.Engine { UseJsonData = false, IntervalAssets = vIntervalAssets };
+            var engine = new MediaSync.Engine { UseJsonData = false, IntervalAssets = intervalAssets };
 
-            vEngine.Initialize();
+            engine.Initialize();
 
             // If initialization fails, exit without syncing so the stored last sync date is left
             // unchanged.
-            if (!vEngine.IsInitialized) return;
+            if (!engine.IsInitialized) return;
 
-            vEngine.SyncAssets();
+            engine.SyncAssets();
 
-            vEngine.SyncMedia();
+            engine.SyncMedia();
 
             // Reached only after both syncs return without throwing; DateTime.Now records local
             // time, not UTC.
-            vEngine.UpdateSyncDate(DateTime.Now);
+            engine.UpdateSyncDate(DateTime.Now);
 
         }
     }
