@@ -25,7 +25,7 @@ namespace SELDELOR.Genie.Tests
 
         private void RunInstaller(HubFixture hub)
         {
-            var bin = Path.Combine(HubFixture.RepoRoot, "012_SELDELORGenieUpdateInstaller", "bin", "Debug", "net48");
+            var bin = Path.Combine(HubFixture.RepoRoot, "SELDELOR.Genie.UpdateInstaller", "bin", "Debug", "net48");
             var program = Path.Combine(_folder, "program");
             Directory.CreateDirectory(program);
             foreach (var file in Directory.GetFiles(bin)) File.Copy(file, Path.Combine(program, Path.GetFileName(file)));
